@@ -66,7 +66,7 @@ public class Abilities : MonoBehaviour
     private float timeUntilNextTick;
     private bool doTickDamage = false;
 
-    private void Start()
+    protected virtual void Start()
     {
         // Get references to important objects or components
         cam = GameObject.Find("Main Camera").GetComponent<Camera>();
@@ -294,7 +294,7 @@ public class Abilities : MonoBehaviour
         {
             // The room is checked again each volley, so leaving a battle room stops targeting; the
             // loop still waits for its whole length.
-            if (LevelInfo.Instance.currRoom && LevelInfo.Instance.currRoom.roomType == Room.RoomType.Battle)
+            if (LevelInfo.Instance.currRoom && LevelInfo.Instance.currRoom.roomType == RoomManager.RoomType.Battle)
             {
                 foreach (GameObject enemy in LevelInfo.Instance.currRoom.transform.Find("BattleGround").GetComponent<BattleGround>().getEnemies())
                 {
@@ -447,7 +447,7 @@ public class Abilities : MonoBehaviour
     }
 
     /* Implements the hold / drag ability, which allows the player to grab nearby enemies and objects */
-    protected void hold(Vector2 mousePos)
+    protected virtual void hold(Vector2 mousePos)
     {
         // The grab radius is forceStrength / 1000, only 0.1 at a strength of 100, so the cursor
         // must be on the target.

@@ -23,6 +23,7 @@ public class ItemManager : MonoBehaviour
         Gear,
         StrawHat,
         HeartContainer,
+        Halo,
     }
     public Relic[] relics;
 

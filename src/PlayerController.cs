@@ -9,17 +9,17 @@ using UnityEngine;
 /// </summary>
 public class PlayerController : MonoBehaviour
 {
-    private bool mobile = true;
+    protected bool mobile = true;
     private float xMove;
     private float yMove;
-    private Vector2 mousePos;
-    private Vector2 movement;
+    protected Vector2 mousePos;
+    protected Vector2 movement;
     public Rigidbody2D player;
     public Camera cam;
-    private Animator animator;
+    protected Animator animator;
     private Transform aimObject;
     private bool vanished;
-    private float nextMobileTime;
+    protected float nextMobileTime;
     private bool isFighting;
     
 
@@ -370,7 +370,7 @@ public class PlayerController : MonoBehaviour
     }
 
     //Update should be framerate dependend
-    void FixedUpdate()
+    protected virtual void FixedUpdate()
     {
         if(LevelInfo.Instance.getPaused()){
             return;
@@ -421,7 +421,7 @@ public class PlayerController : MonoBehaviour
     /// Maps an aim angle in degrees (0 up) to the animator's faceDir blend value; the order of
     /// checks sets the bands.
     /// </summary>
-    void changeFaceDir(float angle)
+    public void changeFaceDir(float angle)
     {
         float newFaceDir = 3;
 

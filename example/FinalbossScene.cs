@@ -1,0 +1,1 @@
+public static class FinalbossScene { public static void Build() { } }

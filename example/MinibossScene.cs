@@ -1,0 +1,1 @@
+public static class MinibossScene { public static void Build() { } }
