@@ -219,7 +219,8 @@ public static class Common
             Box(piece, 0.3f, 0.3f, false);
             piece.AddComponent<Debris>();
         }
-        // No plain barrel class is in src/ (see the report): a Barrel class is used once it exists.
+        // src/ holds no class for a plain barrel (an Object that only breaks): one named Barrel is
+        // taken once src/ has it; until then Roomba, the only other breakable Object.
         Type barrel = typeof(Roomba).Assembly.GetType("Barrel") ?? typeof(Roomba);
         k.crate = Prop(k, "Crate", barrel);
         k.lightBarrel = Prop(k, "Barrel", barrel);
@@ -458,8 +459,11 @@ public static class Common
         "Blink ten times as fast.", "Cooldowns two thirds shorter.", "40% chance to dodge bullets.", "Kills refresh everything, 2x essence.",
     };
 
-    /// <summary>The Canvas and all its named children (HUD, menus, upgrade screen, dialogue box, fade screen).</summary>
-    public static GameObject Canvas(Kit k)
+    /// <summary>
+    /// The Canvas and all its named children (HUD, menus, upgrade screen, dialogue box, fade screen);
+    /// the player's Shooting is handed the Weapon Icon (TutorialShooting reads it without a Find).
+    /// </summary>
+    public static GameObject Canvas(GameObject player)
     {
         GameObject canvas = Go("Canvas");
         canvas.AddComponent<RectTransform>();
@@ -481,6 +485,7 @@ public static class Common
         }
 
         GameObject weapon = Ui("Weapon Icon", c, 300, -200);
+        player.GetComponent<Shooting>().weaponUIObject = weapon;
         Img(weapon);
         weapon.AddComponent<WeaponUI>();
         Label(weapon.transform, "Ammo", "", 40, 0);

@@ -14,8 +14,7 @@ public static class DungeonScene
         Common.Kit k = Common.MakeKit();
         Common.Singletons<LevelInfo>(k);
         Common.Cameras();
-        Common.Player(k);
-        Common.Canvas(k);
+        Common.Canvas(Common.Player(k));
         GameObject grid = Common.Go("Grid");
 
         // A "left" room is entered through its west opening (a corridor that grew toward +x), and so
