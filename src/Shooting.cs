@@ -68,7 +68,7 @@ public class Shooting : MonoBehaviour
                 }
 
                 // Fire rate is in shots per second; a rate of 4 gives a 0.25 second gap.
-                nextFireTime = Time.time + (1 / LevelInfo.Instance.getPlayerFireRate());
+                nextFireTime = Time.time + (1 / (LevelInfo.Instance.getPlayerFireRate() * PlayerStats.Instance.FireRate));
             }
         } else if(weapon.type == "AUTO"){
             // Start shooting
@@ -100,7 +100,7 @@ public class Shooting : MonoBehaviour
                 }
 
                 // A fire rate of 4 with autoFireRate 2 gives one shot every 0.125 seconds.
-                nextFireTime = Time.time + (1 / (LevelInfo.Instance.getPlayerFireRate() * weapon.autoFireRate));
+                nextFireTime = Time.time + (1 / (LevelInfo.Instance.getPlayerFireRate() * PlayerStats.Instance.FireRate * weapon.autoFireRate));
             }
         }
 
@@ -175,6 +175,7 @@ public class Shooting : MonoBehaviour
         // Swapping gives a full magazine without a reload.
         ammo = maxAmmo;
         weaponUI.updateSprite(weapon.UISprite);
+        weaponUI.updateAmmo(ammo);
 
         //Change Uniqueabillity icons
         this.GetComponent<Abilities>().updateWeaponAbility(weapon.abilityIcon);
