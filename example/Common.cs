@@ -205,8 +205,9 @@ public static class Common
         k.exit = Pickup<ExitTile>("Exit", Interactable.InteractableType.World, "Leave floor");
 
         LevelInfo.ItemDrop[] drops = { Drop(k.healthKit, 0.15f), Drop(k.manaKit, 0.25f) };
-        k.ahp = Trooper<AHPTrooper>(k, "AHP Trooper", 4, drops);
-        k.burst = Trooper<BurstTrooper>(k, "Burst Trooper", 5, drops);
+        // AHP and burst troopers drop from LevelInfo.itemDrops; the baton trooper has its own list.
+        k.ahp = Trooper<AHPTrooper>(k, "AHP Trooper", 4, new LevelInfo.ItemDrop[0]);
+        k.burst = Trooper<BurstTrooper>(k, "Burst Trooper", 5, new LevelInfo.ItemDrop[0]);
         k.baton = Trooper<BatonTrooper>(k, "Baton Trooper", 3, drops);
 
         k.soot = Pf("Soot"); Spr(k.soot);
@@ -594,9 +595,10 @@ public static class Common
         GameObject assets = Ui("Assets", c);
         Img(assets);
         AssetsScreen screen = null;
-        // The tabs also show and hide the Inventory page, which AssetsScreen itself never shows.
+        // The tabs also show and hide the Inventory page, which AssetsScreen itself never shows, and the
+        // Inventory tab hides the Tree Menu (SkillTreeManager.openUI shows it again).
         Btn(assets.transform, "Skills Button", -100, 240, () => { inventory.SetActive(false); screen.clickSkillsTab(); }, "Skills Text").color = active;
-        Btn(assets.transform, "Inventory Button", 100, 240, () => { inventory.SetActive(true); screen.clickInventoryTab(); }, "Inventory Text");
+        Btn(assets.transform, "Inventory Button", 100, 240, () => { inventory.SetActive(true); menu.SetActive(false); screen.clickInventoryTab(); }, "Inventory Text");
         Img(Ui("Border", assets.transform.Find("Skills Button"))).color = active;
         Img(Ui("Border", assets.transform.Find("Inventory Button")));
         managerGo.transform.SetParent(assets.transform, false);

@@ -813,12 +813,12 @@ public class LevelInfo : MonoBehaviour
                 }
             }
 
-            if (multipleDropsEnabled) {
+            if (multipleDropsEnabled || posDrops.Count == 0) {
                 return;
             }
 
             //find the most common item that has rolled successful
-            ItemDrop bestDrop = itemDrops[0];
+            ItemDrop bestDrop = posDrops[0];
             foreach (ItemDrop positiveDrop in posDrops)
             {
                 if (positiveDrop.dropRate > bestDrop.dropRate)
@@ -834,12 +834,12 @@ public class LevelInfo : MonoBehaviour
         Vector3 offset = new Vector3(URandom.Range(-1f, 1f), URandom.Range(-1f, 1f), 0.0f);
         //add an offset so it doesn't spawn in the middle of the enemy
         pos += offset.normalized * (0.4f + numDrops*0.1f);
-        // The drop becomes a child of a fresh holder at the offset; obj spawns at its prefab
-        // position, which is relative to that holder.
+        // The drop becomes a child of a fresh holder at the offset; its prefab position is kept as
+        // its local position there.
         GameObject empty = Instantiate(new GameObject(), pos, Quaternion.identity);
         GameObject drop = Instantiate(obj);
         SoundManager.Instance.playSound(SoundManager.Sound.itemDrop, pos);
-        drop.transform.SetParent(empty.transform);
+        drop.transform.SetParent(empty.transform, false);
     }
 
     public void changeAbility() {
