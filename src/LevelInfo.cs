@@ -839,7 +839,7 @@ public class LevelInfo : MonoBehaviour
         GameObject empty = Instantiate(new GameObject(), pos, Quaternion.identity);
         GameObject drop = Instantiate(obj);
         SoundManager.Instance.playSound(SoundManager.Sound.itemDrop, pos);
-        drop.transform.SetParent(empty.transform);
+        drop.transform.SetParent(empty.transform, false);
     }
 
     public void changeAbility() {
