@@ -687,4 +687,101 @@ public static class Common
         Spr(Go("Unknown", c.transform, 0, 0, null, false));
         return c;
     }
+
+    // ---------------------------------------------------------------- boss scenes
+
+    /// <summary>
+    /// A boss scene: the kept singletons (a LevelInfo first made here is on T's boss floor), the
+    /// cameras, hero1 in the south of the boss room, the Canvas, the rooms (BossRooms), a Dualie
+    /// trooper at (x, y) of the boss room with its bar of that health, and the manager T on "Boss
+    /// Manager" with its references (exitPos: the exit tile's cell, whose centre the manager reaches
+    /// at exitPos + (0.5, 0.5)).
+    /// </summary>
+    public static T BossFight<T>(Kit k, float x, float y, int health) where T : MinibossManager
+    {
+        LevelInfo level = Singletons<LevelInfo>(k);
+        level.onFinalbossFloor = typeof(T) == typeof(FinalbossManager);
+        level.onMinibossFloor = !level.onFinalbossFloor;
+        level.floor = level.onFinalbossFloor ? level.bossFloor : level.minibossFloor;
+        Cameras(0.5f, -3.5f);
+        GameObject canvas = Canvas(Player(k, 0.5f, -3.5f));
+        Transform room = BossRooms(k, 16, 12);
+        return Add<T>(Go("Boss Manager"), "bossRoom", room.gameObject, "door", room.Find("Door").gameObject,
+            "unknown", room.Find("Unknown").gameObject, "exitRoom", room.parent.Find("Exit Room").gameObject,
+            "exitPos", new Vector3(0, 18, 0), "cameraTarget", GameObject.Find("CameraPos"),
+            "boss", Dualie(k, room, "Dualie Trooper", x, y), "bossHealth", BossBar(canvas, "Boss Health", 220, health));
+    }
+
+    /// <summary>A boss bar: a Slider on the Canvas whose maximum is the boss's health.</summary>
+    public static Slider BossBar(GameObject canvas, string name, float y, int health)
+    {
+        GameObject bar = Ui(name, canvas.transform, 0, y);
+        Img(bar);
+        Slider slider = bar.AddComponent<Slider>();
+        slider.maxValue = health;
+        return slider;
+    }
+
+    /// <summary>
+    /// A Dualie trooper with its two guns in the boss room's BattleGround, which it leaves on death.
+    /// Tagged Enemy, so every player shot hits it (Bomb's "Boss" tag takes only critical hits).
+    /// </summary>
+    public static GameObject Dualie(Kit k, Transform room, string name, float x, float y)
+    {
+        GameObject p = Trooper<DualieTrooper>(k, name, 0, new LevelInfo.ItemDrop[0]);
+        GameObject weapon = Go("Weapon", Go("FireObject 2", p.transform, 0.25f, 0.3f).transform);
+        Spr(weapon);
+        weapon.AddComponent<Animator>();
+        GameObject boss = UnityEngine.Object.Instantiate(p, room.Find("BattleGround"));
+        boss.name = name;
+        boss.transform.localPosition = new Vector3(x, y, 0);
+        return boss;
+    }
+
+    /// <summary>
+    /// The rooms of a boss scene under "Grid" (blinking reads each room there). The boss room (tag
+    /// Map) at the origin: w × h floor cells in walls, its Minimap (walls, for Pathfinding), a dim
+    /// Filter, two Lights, an unscaled BattleGround for the bosses, a closed Door in the north
+    /// opening and the corridor behind it up to y = 13 with its Unknown mark. Beyond it the Exit Room,
+    /// inactive until the player reaches the corridor's end, with the exit tile on cell (0, 18).
+    /// </summary>
+    static Transform BossRooms(Kit k, int w, int h)
+    {
+        Transform grid = Go("Grid").transform;
+        GameObject room = Go("Boss Room", grid, 0, 0, "Map");
+        Tilemap tiles = room.AddComponent<Tilemap>();
+        room.AddComponent<TilemapCollider2D>();
+        Tilemap minimap = Go("Minimap", room.transform).AddComponent<Tilemap>();
+        for (int x = -w / 2 - 1; x <= w / 2; x++)
+            for (int y = -h / 2 - 1; y <= 13; y++)
+            {
+                bool floor = y < h / 2 ? x > -w / 2 - 1 && x < w / 2 && y > -h / 2 - 1 : x == 0;
+                if (!floor && y > h / 2 && Math.Abs(x) != 1) continue;
+                tiles.SetTile(new Vector3Int(x, y, 0), floor ? k.floor : k.wall);
+                if (!floor) minimap.SetTile(new Vector3Int(x, y, 0), k.minimap);
+            }
+        Spr(Go("Filter", room.transform)).color = new Color(0, 0, 0, 0.3f);
+        for (int i = -1; i <= 1; i += 2)
+            Go("Light", room.transform, i * w / 4f, 0, "Light").AddComponent<Light2D>();
+        Add<BattleGround>(Go("BattleGround", room.transform), "explBarrelPrefab", k.explBarrel);
+        GameObject door = Go("Door", room.transform, 0.5f, h / 2 + 0.5f, "Door");
+        Spr(door);
+        Box(door, 1, 1, false);
+        door.AddComponent<Door>();
+        Spr(Go("Unknown", room.transform, 0.5f, h / 2 + 1.5f, null, false));
+
+        GameObject exit = Go("Exit Room", grid, 0, 0, "Map", false);
+        tiles = exit.AddComponent<Tilemap>();
+        exit.AddComponent<TilemapCollider2D>();
+        minimap = Go("Minimap", exit.transform).AddComponent<Tilemap>();
+        for (int x = -4; x <= 3; x++)
+            for (int y = 13; y <= 20; y++)
+            {
+                bool wall = (x == -4 || x == 3 || y == 13 || y == 20) && !(x == 0 && y == 13);
+                tiles.SetTile(new Vector3Int(x, y, 0), wall ? k.wall : x == 0 && y == 18 ? k.exitTile : k.floor);
+                if (wall) minimap.SetTile(new Vector3Int(x, y, 0), k.minimap);
+            }
+        minimap.SetTile(new Vector3Int(0, 18, 0), k.exitMark);
+        return room.transform;
+    }
 }

@@ -200,6 +200,12 @@ public class DualieTrooper : Miniboss
         }
         health -= amount;
         if (amount > 0) {
+            // Each boss's health shows on its own bar: the final fight's second boss has bar 2.
+            if (BossManager.Instance is FinalbossManager final && final.boss2 == gameObject) {
+                final.setEnemyHealth2(health);
+            } else {
+                BossManager.Instance.setEnemyHealth(health);
+            }
             // Outside a spin a hit briefly stuns by setting dying, cleared by stopDying; spinning
             // bosses are not interrupted.
             if (state != "SPIN") {
@@ -230,6 +236,9 @@ public class DualieTrooper : Miniboss
                 foreach (BoxCollider2D collider in GetComponents<BoxCollider2D>()) {
                     collider.enabled = false;
                 }
+                // Pending second shots, stuns and dashes would go on during the 0.8s death animation.
+                CancelInvoke();
+                StopAllCoroutines();
                 Destroy(gameObject, 0.8f);
             } else {
                 SoundManager.Instance.playSound(SoundManager.Sound.hit, transform.position);
