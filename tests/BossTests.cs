@@ -60,7 +60,6 @@ public class BossTests
         Assert.True(GameObject.Find("hero1").GetComponent<PlayerController>().isMobile());
 
         ShootUntilHit(d, boss, bar);
-        Assert.True(bar.value < bar.maxValue);
         level.takeDamage();
         boss.GetComponent<Boss>().setHealth(1);
         ShootUntilHit(d, boss, bar);

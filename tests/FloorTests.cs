@@ -9,7 +9,7 @@ using Xunit;
 public class FloorTests
 {
     /// <summary>Puts hero1 on the floor's first exit tile, as if walked there, and uses it with E.</summary>
-    internal static void UseExit(Driver d)
+    static void UseExit(Driver d)
     {
         GameObject.Find("hero1").transform.position = GameObject.Find("Exit(Clone)").transform.position;
         d.Execute("wait 12");
