@@ -219,11 +219,8 @@ public static class Common
             Box(piece, 0.3f, 0.3f, false);
             piece.AddComponent<Debris>();
         }
-        // src/ holds no class for a plain barrel (an Object that only breaks): one named Barrel is
-        // taken once src/ has it; until then Roomba, the only other breakable Object.
-        Type barrel = typeof(Roomba).Assembly.GetType("Barrel") ?? typeof(Roomba);
-        k.crate = Prop(k, "Crate", barrel);
-        k.lightBarrel = Prop(k, "Barrel", barrel);
+        k.crate = Prop(k, "Crate", typeof(Barrel));
+        k.lightBarrel = Prop(k, "Barrel", typeof(Barrel));
         Go("Light", k.lightBarrel.transform).AddComponent<Light2D>();
         k.roomba = Prop(k, "Roomba", typeof(Roomba));
         k.explBarrel = Prop(k, "Explosive Barrel", typeof(ExplBarrel));
@@ -322,13 +319,13 @@ public static class Common
             "blockEffectPrefab", k.block, "haloPrefab", k.halo,
             "barrelSpawnFactor", 0.3f, "explBarrelSpawnFactor", 0.15f, "lightBarrelSpawnFactor", 0.15f, "enemySpawnFactor", 0.5f,
             "enemySpread", 0.5f, "enemyFireRate", 1f, "bulletSpeed", 12f, "enemyBulletSpeed", 4f, "enemySight", 6f,
-            "maxForceBar", 100, "enemySpeed", 80f, "playerSpeed", 5f, "playerFireRate", 4f, "playerReloadSpeed", 1f,
+            "maxForceBar", 150, "enemySpeed", 80f, "playerSpeed", 5f, "playerFireRate", 4f, "playerReloadSpeed", 1f,
             "floor", 1, "maxRooms", 8, "treasureRoomPercentage", 0.15f, "minTreasureRooms", 1, "maxTreasureRooms", 2,
             "bossFloor", 4, "minibossFloor", 2,
             "itemDrops", new[] { Drop(k.healthKit, 0.2f), Drop(k.manaKit, 0.3f) }, "multipleDropsEnabled", false);
 
         Add<PlayerStats>(Go("PlayerStats"), "maxLevels", 3, "baseEssenceCost", 10, "baseSpeed", 250, "origSpeed", 250,
-            "baseHealth", 6, "baseForce", 100, "baseReloadSpeed", 1.2f, "PlayerEssence", 0,
+            "baseHealth", 6, "baseForce", 150, "baseReloadSpeed", 1.2f, "PlayerEssence", 0,
             "unlockedSkills", new List<SkillTree.Skill>(), "inventory", new List<ItemManager.RelicType>());
 
         GameObject sound = Go("SoundManager");

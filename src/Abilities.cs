@@ -586,15 +586,11 @@ public class Abilities : MonoBehaviour
             foreach(Transform layer in GameObject.Find("Grid").transform)
             {
                 Tilemap tilemap = layer.GetComponent<Tilemap>();
-                // Any layer without a floor tile falls through to its corridor children; a null
-                // tile skips both.
+                // Any layer without a floor tile falls through to its corridor children.
                 Tile currTile = tilemap.GetTile<Tile>(tilemap.WorldToCell(pos));
 
-                if (currTile == null)
-                    continue;
-                    
                 // Blink position has to be on a floor tile
-                if(currTile.name == levelInfo.getFloorTile().name || currTile.name.StartsWith("floor", System.StringComparison.Ordinal) || currTile.name == levelInfo.getExitTile().name)
+                if(currTile != null && (currTile.name == levelInfo.getFloorTile().name || currTile.name.StartsWith("floor", System.StringComparison.Ordinal) || currTile.name == levelInfo.getExitTile().name))
                 {
                     validPos = true;
                     // This break leaves only the layer loop; the corridor break leaves only the
