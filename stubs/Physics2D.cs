@@ -1,6 +1,7 @@
 // Stands in for the Unity engine (UnityEngine): 2D physics, top-down (no gravity).
-// Bodies move by their velocity each step and are stopped by solid colliders that have no Rigidbody2D;
-// pairs with a body on at least one side get trigger and collision messages. Shapes are axis-aligned.
+// Bodies move by their velocity each step and are stopped by solid colliders; a body stopped by another body
+// shares its momentum with it along that axis (a plain inelastic contact, so one pushes the other). Pairs with a
+// body on at least one side get trigger and collision messages. Shapes are axis-aligned.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -205,7 +206,7 @@ namespace UnityEngine
         {
             List<Collider2D> live = Live(AllLayers).ToList();
             var body = live.ToDictionary(c => c, c => c.attachedRigidbody);
-            List<Collider2D> statics = live.Where(c => body[c] == null && !c.isTrigger).ToList();
+            List<Collider2D> solid = live.Where(c => !c.isTrigger).ToList();
             foreach (Rigidbody2D rb in EngineHost.bodies.ToList())
             {
                 if (rb.destroyed || !rb.go.Running) continue;
@@ -217,12 +218,13 @@ namespace UnityEngine
                 rb.moveTo = null;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) delta.x = 0;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) delta.y = 0;
-                List<Collider2D> solids = live.Where(c => body[c] == rb && !c.isTrigger && !(c is Tilemaps.TilemapCollider2D)).ToList();
+                List<Collider2D> solids = solid.Where(c => body[c] == rb && !(c is Tilemaps.TilemapCollider2D)).ToList();
+                List<Collider2D> others = solid.Where(c => body[c] != rb).ToList();
                 int n = solids.Count == 0 ? 1 : (int)Math.Ceiling(Math.Max(Math.Abs(delta.x), Math.Abs(delta.y)) / 0.2f);
                 for (int i = 0; i < n; i++)
                 {
-                    if (Move(rb, solids, statics, new Vector2(delta.x / n, 0))) v.x = 0;
-                    if (Move(rb, solids, statics, new Vector2(0, delta.y / n))) v.y = 0;
+                    if (Move(rb, solids, others, new Vector2(delta.x / n, 0), out Rigidbody2D bx)) v.x = Share(rb, bx, v.x, 0);
+                    if (Move(rb, solids, others, new Vector2(0, delta.y / n), out Rigidbody2D by)) v.y = Share(rb, by, v.y, 1);
                 }
                 rb.velocity = v;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezeRotation) == 0 && rb.angularVelocity != 0)
@@ -233,7 +235,8 @@ namespace UnityEngine
             }
 
             var triggers = new HashSet<(Collider2D, Collider2D)>();
-            var contacts = new HashSet<(Collider2D, Collider2D)>();
+            var contacts = new HashSet<(Collider2D, Collider2D)>(stops);
+            stops.Clear();
             var sa = new List<Shape>(); var sb = new List<Shape>();
             foreach (Collider2D a in live)
             {
@@ -260,11 +263,16 @@ namespace UnityEngine
             foreach (var p in contacts.Where(p => !oldContacts.Contains(p)).ToList()) Pair(p, "OnCollisionEnter2D");
         }
 
-        /// Moves the body by delta unless its solid shapes would enter a static solid they were not already in.
-        static bool Move(Rigidbody2D rb, List<Collider2D> solids, List<Collider2D> statics, Vector2 delta)
+        /// The pairs that stopped a move this step: in contact even when the one pushed has moved on.
+        static readonly HashSet<(Collider2D, Collider2D)> stops = new HashSet<(Collider2D, Collider2D)>();
+
+        /// Moves the body by delta unless its solid shapes would enter another solid they were not already in;
+        /// by is the body that stopped it, null when a wall did (or a body that can't move that way).
+        static bool Move(Rigidbody2D rb, List<Collider2D> solids, List<Collider2D> statics, Vector2 delta, out Rigidbody2D by)
         {
+            by = null;
             if (delta == Vector2.zero) return false;
-            bool blocked = false;
+            bool blocked = false, wall = false;
             var shapes = new List<Shape>();
             foreach (Collider2D c in solids)
             {
@@ -280,6 +288,10 @@ namespace UnityEngine
                         moved.c += delta;
                         if (!moved.Overlaps(wb, 0) || box.Overlaps(wb, -1e-4f)) continue;
                         blocked = true;
+                        stops.Add(c.id < s.id ? (c, s) : (s, c));
+                        Rigidbody2D other = s.attachedRigidbody;
+                        if (other == null || (other.constraints & (delta.x != 0 ? RigidbodyConstraints2D.FreezePositionX : RigidbodyConstraints2D.FreezePositionY)) != 0) wall = true;
+                        else by = other;
                         if (delta.x > 0) delta.x = Math.Max(0, wb.Min.x - max.x);
                         else if (delta.x < 0) delta.x = Math.Min(0, wb.Max.x - min.x);
                         if (delta.y > 0) delta.y = Math.Max(0, wb.Min.y - max.y);
@@ -288,7 +300,19 @@ namespace UnityEngine
                 }
             }
             rb.go.tr.position += (Vector3)delta;
+            if (wall) by = null;
             return blocked;
+        }
+
+        /// The velocity along the axis after a contact: 0 against a wall, else the pair's common velocity.
+        static float Share(Rigidbody2D rb, Rigidbody2D other, float v, int axis)
+        {
+            if (other == null) return 0;
+            Vector2 ov = other.velocity;
+            float common = (rb.mass * v + other.mass * (axis == 0 ? ov.x : ov.y)) / (rb.mass + other.mass);
+            if (axis == 0) ov.x = common; else ov.y = common;
+            other.velocity = ov;
+            return common;
         }
 
         static void Pair((Collider2D a, Collider2D b) p, string message)

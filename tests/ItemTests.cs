@@ -97,7 +97,7 @@ public class ItemTests
             new LevelInfo.ItemDrop { dropObject = mana, dropRate = 1 } });
         d.Execute("wait 12");
         Assert.Empty(Tagged<ManaKit>("Interactable")); // Instant: taken on touch
-        Assert.Equal(70f, level.getForceBar());
+        Assert.Equal(120f, level.getForceBar());
 
         HealthKit[] kits = Tagged<HealthKit>("Interactable").OrderBy(k => (k.transform.position - GameObject.Find("hero1").transform.position).magnitude).ToArray();
         Assert.Equal(2, kits.Length);

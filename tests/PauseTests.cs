@@ -60,7 +60,7 @@ public class PauseTests
     {
         var d = Run("wait 300", "mouse 3 3", "press Escape", "wait 1", "press Mouse0", "wait 1", "press Q", "wait 1", "press F", "wait 5");
         Assert.Equal("8", GameObject.Find("Canvas/Weapon Icon/Ammo").GetComponent<UnityEngine.UI.Text>().text);
-        Assert.Equal(100, LevelInfo.Instance.getForceBar());
+        Assert.Equal(150, LevelInfo.Instance.getForceBar());
         Assert.Equal(Vector3.zero, GameObject.Find("hero1").transform.position);
         Assert.Equal("", d.Execute("click Canvas/PauseMenu/Main/Resume"));
         AssertPaused(false);

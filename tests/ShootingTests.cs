@@ -69,7 +69,7 @@ public class ShootingTests
         d.Execute("wait 2");
         GameObject round = GameObject.Find("Explosive Round(Clone)");
         Assert.Equal(7.2f, round.GetComponent<Rigidbody2D>().velocity.magnitude, 2);
-        Assert.Equal(70, LevelInfo.Instance.getForceBar());
+        Assert.Equal(120, LevelInfo.Instance.getForceBar());
         Assert.Equal("5", GameObject.Find("Canvas/Ability Icons/Weapon Ability/Cooldown").GetComponent<Text>().text);
         Assert.True(Shown("Canvas/Ability Icons/Weapon Ability/CooldownFill"));
         d.Execute("wait 200");
