@@ -278,7 +278,7 @@ public static class Common
         return p;
     }
 
-    static GameObject Trooper<T>(Kit k, string name, float difficulty, LevelInfo.ItemDrop[] drops) where T : Enemy
+    public static GameObject Trooper<T>(Kit k, string name, float difficulty, LevelInfo.ItemDrop[] drops) where T : Enemy
     {
         GameObject p = Pf(name, "Enemy");
         Spr(p);

@@ -103,7 +103,7 @@ public class Abilities : MonoBehaviour
         }
     }
 
-    void Update()
+    protected virtual void Update()
     {
         // Do not accept input if game is paused
         if (levelInfo.getPaused()) return;

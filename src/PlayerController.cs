@@ -9,7 +9,7 @@ using UnityEngine;
 /// </summary>
 public class PlayerController : MonoBehaviour
 {
-    protected bool mobile = true;
+    private bool mobile = true;
     private float xMove;
     private float yMove;
     protected Vector2 mousePos;
@@ -19,7 +19,7 @@ public class PlayerController : MonoBehaviour
     protected Animator animator;
     private Transform aimObject;
     private bool vanished;
-    protected float nextMobileTime;
+    private float nextMobileTime;
     private bool isFighting;
     
 
@@ -34,7 +34,7 @@ public class PlayerController : MonoBehaviour
     }
 
     // Update is called once per frame
-    void Update()
+    protected virtual void Update()
     {
         
         // Pause

@@ -49,8 +49,7 @@ public static class TextRepository
         {
             "Three enemies are waiting ahead.",
             "Hold the right mouse button over a barrel to drag it.",
-            "Dragging uses force from the force bar.",
-            "Drag the barrels in front of you as cover."
+            "Line the three barrels up a few steps ahead of you as cover."
         },
         // Phase 11: the player walked out of cover
         new string[]
@@ -61,8 +60,8 @@ public static class TextRepository
         // Phase 12: the barrels are in place
         new string[]
         {
-            "Good cover. The barrels will take their shots.",
-            "Here they come. Aim with the mouse and watch them."
+            "Good cover. They can't shoot you through the barrels.",
+            "Here they come. Aim with the mouse and hold your ground."
         },
         // Phase 14: the enemies hold their positions
         new string[]
@@ -90,13 +89,13 @@ public static class TextRepository
             "More enemies, and the door is locked.",
             "Press Q to use your weapon's special ability.",
             "It uses force and needs time to recharge.",
-            "Defeat them with Q."
+            "Defeat them from the door."
         },
         // Phase 23: the player ran past the enemies
         new string[]
         {
             "Don't run in.",
-            "Stay back and press Q to defeat them."
+            "Stay by the door and defeat them."
         },
         // Phase 24: upgrades
         new string[]
@@ -118,7 +117,7 @@ public static class TextRepository
             "Press 1 to recall.",
             "You vanish and come back at the start.",
             "Recall does not work during a fight.",
-            "Recall now, then walk to the lower ledge."
+            "Recall now, then take a few steps."
         },
         // Phase 28: the player is back at the start
         new string[]

@@ -15,6 +15,13 @@ public class TutorialAbilities : Abilities
         recallAbility.gameObject.SetActive(false);
     }
 
+    /* A drag in progress ends when the tutorial closes the drag gate */
+    protected override void Update()
+    {
+        if (!allowed(TutorialManager.TutInstance.canPlayerDrag())) dragging.Clear();
+        base.Update();
+    }
+
     /* An ability is allowed by its own gate, or by the gate that allows them all */
     private bool allowed(bool gate)
     {

@@ -7,107 +7,30 @@ using UnityEngine;
 public class TutorialController : PlayerController
 {
     // Update is called once per frame
-    void Update()
+    protected override void Update()
     {
         TutorialManager tutorial = TutorialManager.TutInstance;
 
-        // Pause
-        if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.P))
-            LevelInfo.Instance.pauseGame();
+        // B does nothing until the tutorial has taught the upgrade screen
+        if (Input.GetKeyDown(KeyCode.B) && !tutorial.canPlayerViewUpgrades())
+            return;
 
-        // The upgrade screen opens only once the tutorial has taught it
-        if (Input.GetKeyDown(KeyCode.B) && tutorial.canPlayerViewUpgrades())
-            LevelInfo.Instance.upgradeScreen();
-
-        // Immobilize (blink and recall); -1 holds the player until mobilize() is called
-        if (!mobile)
+        if (tutorial.isPlayerMobile())
         {
-            if (nextMobileTime != -1 && Time.time > nextMobileTime)
-            {
-                mobile = true;
-            }
-            else
-            {
-                movement = Vector2.zero;
-                animator.SetFloat("speed", movement.magnitude);
-                return;
-            }
-        }
-
-        // Paused
-        if (LevelInfo.Instance.getPaused())
-        {
-            animator.SetFloat("speed", 0);
-            changeFaceDir(-209);
+            base.Update();
             return;
         }
 
         // Text scenes and some steps hold the player in place; in some of them the player may
         // still aim with the mouse
-        if (!tutorial.isPlayerMobile())
+        if (Input.GetKeyDown(KeyCode.Escape) || Input.GetKeyDown(KeyCode.P))
+            LevelInfo.Instance.pauseGame();
+        movement = Vector2.zero;
+        animator.SetFloat("speed", 0);
+        if (tutorial.canPlayerLookWhileImmobile())
         {
-            movement = Vector2.zero;
-            animator.SetFloat("speed", 0);
-            if (tutorial.canPlayerLookWhileImmobile())
-            {
-                mousePos = cam.ScreenToWorldPoint(Input.mousePosition);
-            }
-            return;
+            mousePos = cam.ScreenToWorldPoint(Input.mousePosition);
         }
-
-        // Movement
-        float xMove = 0;
-        if (Input.GetKey(KeyCode.RightArrow) || Input.GetKey(KeyCode.D))
-        {
-            xMove = 1;
-        }
-        else if (Input.GetKey(KeyCode.LeftArrow) || Input.GetKey(KeyCode.A))
-        {
-            xMove = -1;
-        }
-
-        float yMove = 0;
-        if (Input.GetKey(KeyCode.UpArrow) || Input.GetKey(KeyCode.W))
-        {
-            yMove = 1;
-        }
-        else if (Input.GetKey(KeyCode.DownArrow) || Input.GetKey(KeyCode.S))
-        {
-            yMove = -1;
-        }
-
-        // Move aim object
-        mousePos = cam.ScreenToWorldPoint(Input.mousePosition);
-        movement = new Vector2(xMove, yMove);
-
-        // Animations
-        if (Mathf.Abs(movement.normalized.x) <= 0.5)
-        {
-            animator.SetFloat("moveX", 0);
-        }
-        else if (movement.normalized.x > 0)
-        {
-            animator.SetFloat("moveX", 1);
-        }
-        else
-        {
-            animator.SetFloat("moveX", -1);
-        }
-
-        if (Mathf.Abs(movement.normalized.y) <= 0.1)
-        {
-            animator.SetFloat("moveY", 0);
-        }
-        else if (movement.normalized.y > 0)
-        {
-            animator.SetFloat("moveY", 1);
-        }
-        else
-        {
-            animator.SetFloat("moveY", -1);
-        }
-
-        animator.SetFloat("speed", movement.magnitude);
     }
 
     /// <summary>

@@ -8,7 +8,7 @@ public class TutorialEnemy : Enemy
 {
     public bool turnedOn;
     /// <summary>
-    /// Set once the enemy holds its position: the player in view within its sight range.
+    /// Set once the enemy holds its position: the player within its sight range.
     /// </summary>
     public bool finishedMoving;
 
@@ -49,9 +49,9 @@ public class TutorialEnemy : Enemy
             nextFireTime = Time.time + 1 / (indFireRate * levelInfo.getEnemyFireRate());
         }
 
-        // Keeps moving until the player is in view and within its sight range, then holds
-        // position while firing.
-        if (!seesPlayer || sight.distance > indSight * enemySight) {
+        // Keeps moving until the player is within its sight range, then holds position, firing
+        // whenever cover doesn't hide the player.
+        if (lookDir.magnitude > indSight * enemySight) {
             move();
         } else {
             enemy.velocity = new Vector2(0, 0);

@@ -626,6 +626,7 @@ public class TutorialManager : LevelInfo
             // Use weapon ability to kill the enemy waves
             cameraTarget.setMovement(true);
             playerMobile = true;
+            Invoke("allowShooting", 0.2f);
             canDrag = true;
             canWeaponAbility = true;
             player.GetComponent<TutorialAbilities>().allowWeaponAbility();
