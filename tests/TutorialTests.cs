@@ -62,7 +62,7 @@ public class TutorialTests
         Run("wait 1");
     }
 
-    /// <summary>Sets up a step: the next gates open 0.2 s after a text scene.</summary>
+    /// <summary>The step after a text scene: the gates it opens (shooting opens 0.2 s late).</summary>
     void Step(string gates)
     {
         Run("wait 12");
@@ -106,8 +106,8 @@ public class TutorialTests
         Step("move drag");
         Assert.True(GameObject.Find("Canvas/ForceBar") != null && GameObject.Find("Canvas/Ability Icons/Hold Ability") != null);
 
-        // What the right button holds follows the pointer (the explosive barrel, loosened for this: the
-        // plain barrels may patrol)...
+        // What the right button holds follows the pointer (the explosive barrel, loosened for this, so
+        // that the check doesn't rest on the plain barrels' class, which may patrol)...
         Rigidbody2D keg = T.explosiveBarrel.GetComponent<Rigidbody2D>();
         keg.constraints = RigidbodyConstraints2D.FreezeRotation;
         Mouse(keg.position);
@@ -125,7 +125,7 @@ public class TutorialTests
         Step("move drag");
         Vector3[] lined = { new Vector3(35, 0.5f), new Vector3(35, -0.5f), new Vector3(35, -1.5f) };
         for (int i = 0; i < 3; i++) T.barrels[i].transform.position = lined[i];
-        Run("wait 1");                        // barrels lined up: they are set and frozen
+        Run("wait 1");                        // barrels lined up (set, as above): the manager sets and freezes them
         Assert.Equal(new Vector3(35.25f, -0.5f), T.barrels[1].transform.position);
         Assert.Equal(new Vector3(44, -0.5f), T.enemies[2].transform.position);   // the troopers stood still so far
         Read(7);
