@@ -2,25 +2,15 @@ using UnityEngine;
 
 /// <summary>
 /// The tutorial's enemy: it stands still until the TutorialManager turns it on, then it advances
-/// on the player like an AHP trooper and reports once it holds its position.
+/// on the player like an AHP trooper, with its values, and reports once it holds its position.
 /// </summary>
-public class TutorialEnemy : Enemy
+public class TutorialEnemy : AHPTrooper
 {
     public bool turnedOn;
     /// <summary>
     /// Set once the enemy holds its position: the player within its sight range.
     /// </summary>
     public bool finishedMoving;
-
-    protected override void setIndValues() {
-        weaponName = "AHP";
-        indHealth = 5;
-        indBulletSpeed = 2f;
-        indFireRate = 0.4f;
-        indSpread = 0f;
-        indSpeed = 0.8f;
-        indSight = 1.5f;
-    }
 
     protected override void patrolAction(RaycastHit2D sight) {
         if (turnedOn) {

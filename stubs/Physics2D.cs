@@ -286,7 +286,7 @@ namespace UnityEngine
                     {
                         Shape wb = Shape.Box(w.Min, w.Max), moved = box;
                         moved.c += delta;
-                        if (!moved.Overlaps(wb, 0) || box.Overlaps(wb, -1e-4f)) continue;
+                        if (!moved.Overlaps(wb, -1e-4f) || box.Overlaps(wb, -1e-4f)) continue;
                         blocked = true;
                         stops.Add(c.id < s.id ? (c, s) : (s, c));
                         Rigidbody2D other = s.attachedRigidbody;

@@ -80,8 +80,8 @@ public class PropTests
         GameObject thrown = TypedPlay.Put<Barrel>(3, -3), standing = TypedPlay.Put<Barrel>(0, -3), expl = TypedPlay.Put<ExplBarrel>(3, 2);
         TypedPlay.Do("mouse 3 -3|wait 2|hold Mouse1|wait 1|mouse -3 -3|wait 8|release Mouse1");
         Assert.True(thrown == null);
-        Assert.True(standing != null);
-        Assert.Equal(2, GameObject.FindGameObjectsWithTag("Debris").Length);
+        Assert.True(standing == null);        // the impact shares the speed: both go at 20, both break
+        Assert.Equal(4, GameObject.FindGameObjectsWithTag("Debris").Length);
 
         TypedPlay.Do("mouse 3 2|wait 2|hold Mouse1|wait 1|mouse 9 2|wait 8");
         Assert.False(expl.activeSelf);

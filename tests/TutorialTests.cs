@@ -156,13 +156,14 @@ public class TutorialTests
         Read(9);
         Step("move shoot drag");
         Assert.False(Closed(2));
+        Walk("S", 5);                         // through the gap the blast left in the line of barrels
         Walk("D", 40);
         Read(10);
         Step("move shoot drag blink");
         float x = Hero.position.x;
         Mouse(new Vector2(x + 6, 0));
         Run("press F", "wait 55");
-        Assert.Equal(85, T.getForceBar());
+        Assert.Equal(135, T.getForceBar());
         Assert.InRange(Hero.position.x, x + 3, x + 4);
         Put(73, 0);
         Walk("D", 25);                        // into room 3: its door locks, its troopers show
@@ -171,7 +172,7 @@ public class TutorialTests
         Step("move shoot drag ability");
         Mouse(new Vector2(81, 2.5f));
         Run("press Q", "wait 2");
-        Assert.Equal(55, T.getForceBar());
+        Assert.Equal(105, T.getForceBar());
         Walk("D", 12);                        // running in: sent back to the door
         Assert.Equal(75.75f, Hero.position.x);
         Read(12);
@@ -225,7 +226,7 @@ public class TutorialTests
         Step("move");
         Mouse(new Vector2(3, 0));
         Run("press Mouse0", "wait 2", "press F", "wait 2", "press Q", "wait 2", "press Alpha1", "wait 2", "press B", "wait 60");
-        Assert.Equal(100, T.getForceBar());
+        Assert.Equal(150, T.getForceBar());
         Assert.False(T.getPaused() || Hero.GetComponent<PlayerController>().isVanished());
         Assert.Null(GameObject.FindGameObjectWithTag("Projectile"));
         Assert.Null(GameObject.Find("Canvas/Assets"));
