@@ -47,7 +47,7 @@ public class AbilityTests
     static GameObject Icon(string path) => GameObject.Find("Canvas").transform.Find("Ability Icons/" + path).gameObject;
 
     [Fact]
-    public void Blink_recall_and_a_wall_from_typed_input()
+    public void BlinkRecallAndAWallFromTypedInput()
     {
         TypedPlay.Start(1);
         PlayerController player = TypedPlay.Hero.GetComponent<PlayerController>();
@@ -72,7 +72,7 @@ public class AbilityTests
     }
 
     [Fact]
-    public void While_fighting_recall_and_a_blink_into_a_corridor_are_refused()
+    public void WhileFightingRecallAndABlinkIntoACorridorAreRefused()
     {
         TypedPlay.Start(3, true);
         TypedPlay.Do("hold A|wait 25|release A|wait 2");
@@ -87,7 +87,7 @@ public class AbilityTests
     }
 
     [Fact]
-    public void Dragging_carries_a_prop_and_PowerPush_throws_it_on_release()
+    public void DraggingCarriesAPropAndPowerPushThrowsItOnRelease()
     {
         TypedPlay.Start(1);
         GameObject crate = TypedPlay.Put<Barrel>(3, -3);
@@ -104,7 +104,7 @@ public class AbilityTests
     }
 
     [Fact]
-    public void Shockwave_pushes_props_where_the_blink_lands()
+    public void ShockwavePushesPropsWhereTheBlinkLands()
     {
         TypedPlay.Start(1);
         PlayerStats.Instance.unlockSkill(SkillTree.Skill.Shockwave);
@@ -115,7 +115,7 @@ public class AbilityTests
     }
 
     [Fact]
-    public void With_the_Crown_a_drag_holds_an_enemy_for_force_and_hurts_it()
+    public void WithTheCrownADragHoldsAnEnemyForForceAndHurtsIt()
     {
         TypedPlay.Start(3, true);
         GameObject enemy = TypedPlay.Room.getEnemies().OrderBy(e => (TypedPlay.At(e) - TypedPlay.At(TypedPlay.Hero)).magnitude).First();
@@ -131,7 +131,7 @@ public class AbilityTests
     }
 
     [Fact]
-    public void The_ult_needs_its_skill_and_volleys_every_enemy_while_invincible()
+    public void TheUltNeedsItsSkillAndVolleysEveryEnemyWhileInvincible()
     {
         TypedPlay.Start(3, true);
         TypedPlay.Do("press X|wait 2");
@@ -148,7 +148,7 @@ public class AbilityTests
     }
 
     [Fact]
-    public void Q_uses_the_relics_abilities_with_their_cost_and_cooldown()
+    public void QUsesTheRelicsAbilitiesWithTheirCostAndCooldown()
     {
         TypedPlay.Start(1);
         PlayerStats.Instance.addItem(ItemManager.RelicType.Stopwatch);
@@ -181,7 +181,7 @@ public class AbilityTests
     }
 
     [Fact]
-    public void The_force_bar_flashes_red_when_short_and_god_mode_needs_GodEnabled()
+    public void TheForceBarFlashesRedWhenShortAndGodModeNeedsGodEnabled()
     {
         TypedPlay.Start(1);
         Image bar = GameObject.Find("ForceBar").GetComponent<Image>();

@@ -8,7 +8,7 @@ public class PropTests
     static int Count(string name) => EngineHost.RootObjects().Count(g => g.name == name);
 
     [Fact]
-    public void Shots_set_off_an_explosive_barrel_and_break_a_barrel_into_pieces()
+    public void ShotsSetOffAnExplosiveBarrelAndBreakABarrelIntoPieces()
     {
         TypedPlay.Start(3, true);
         BattleGround room = TypedPlay.Room;
@@ -31,7 +31,7 @@ public class PropTests
     }
 
     [Fact]
-    public void A_prop_set_in_a_wall_vanishes_and_a_roomba_turns_back_at_walls()
+    public void APropSetInAWallVanishesAndARoombaTurnsBackAtWalls()
     {
         TypedPlay.Start(1);
         GameObject inWall = TypedPlay.Put<Barrel>(5.9f, 2.5f), onFloor = TypedPlay.Put<Barrel>(0, -3), roomba = TypedPlay.Put<Roomba>(-3, 2.5f);
@@ -48,7 +48,7 @@ public class PropTests
     }
 
     [Fact]
-    public void A_blast_a_fifth_of_a_second_later_hurts_pushes_throws_and_chains()
+    public void ABlastAFifthOfASecondLaterHurtsPushesThrowsAndChains()
     {
         TypedPlay.Start(1);
         GameObject first = TypedPlay.Put<ExplBarrel>(1.2f, -1), second = TypedPlay.Put<ExplBarrel>(2.7f, -1), crate = TypedPlay.Put<Barrel>(1.2f, 0.3f);
@@ -74,7 +74,7 @@ public class PropTests
     }
 
     [Fact]
-    public void Fast_impacts_break_a_barrel_and_set_off_an_explosive_barrel()
+    public void FastImpactsBreakABarrelAndSetOffAnExplosiveBarrel()
     {
         TypedPlay.Start(1);
         GameObject thrown = TypedPlay.Put<Barrel>(3, -3), standing = TypedPlay.Put<Barrel>(0, -3), expl = TypedPlay.Put<ExplBarrel>(3, 2);
