@@ -267,8 +267,9 @@ namespace UnityEngine
         static readonly HashSet<(Collider2D, Collider2D)> stops = new HashSet<(Collider2D, Collider2D)>();
 
         /// Moves the body by delta unless its solid shapes would enter another solid they were not already in;
-        /// by is the body that stopped it, null when a wall did (or a body that can't move that way).
-        static bool Move(Rigidbody2D rb, List<Collider2D> solids, List<Collider2D> statics, Vector2 delta, out Rigidbody2D by)
+        /// by is the body that stopped it, null when a wall did (or a body that can't move that way). A dry move
+        /// only tells.
+        static bool Move(Rigidbody2D rb, List<Collider2D> solids, List<Collider2D> statics, Vector2 delta, out Rigidbody2D by, bool dry = false)
         {
             by = null;
             if (delta == Vector2.zero) return false;
@@ -288,9 +289,9 @@ namespace UnityEngine
                         moved.c += delta;
                         if (!moved.Overlaps(wb, -1e-4f) || box.Overlaps(wb, -1e-4f)) continue;
                         blocked = true;
-                        stops.Add(c.id < s.id ? (c, s) : (s, c));
+                        if (!dry) stops.Add(c.id < s.id ? (c, s) : (s, c));
                         Rigidbody2D other = s.attachedRigidbody;
-                        if (other == null || (other.constraints & (delta.x != 0 ? RigidbodyConstraints2D.FreezePositionX : RigidbodyConstraints2D.FreezePositionY)) != 0) wall = true;
+                        if (other == null || Held(other, statics.Concat(solids).ToList(), delta)) wall = true;
                         else by = other;
                         if (delta.x > 0) delta.x = Math.Max(0, wb.Min.x - max.x);
                         else if (delta.x < 0) delta.x = Math.Min(0, wb.Max.x - min.x);
@@ -299,9 +300,17 @@ namespace UnityEngine
                     }
                 }
             }
-            rb.go.tr.position += (Vector3)delta;
+            if (!dry) rb.go.tr.position += (Vector3)delta;
             if (wall) by = null;
             return blocked;
+        }
+
+        /// Whether the body can't move along delta: a frozen axis, a wall, or a body that can't either.
+        static bool Held(Rigidbody2D rb, List<Collider2D> solid, Vector2 delta)
+        {
+            if ((rb.constraints & (delta.x != 0 ? RigidbodyConstraints2D.FreezePositionX : RigidbodyConstraints2D.FreezePositionY)) != 0) return true;
+            Vector2 nudge = new Vector2(Math.Sign(delta.x), Math.Sign(delta.y)) * 1e-3f;
+            return Move(rb, solid.Where(c => c.attachedRigidbody == rb && !(c is Tilemaps.TilemapCollider2D)).ToList(), solid.Where(c => c.attachedRigidbody != rb).ToList(), nudge, out Rigidbody2D by, true) && by == null;
         }
 
         /// The velocity along the axis after a contact: 0 against a wall, else the pair's common velocity.
