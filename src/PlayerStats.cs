@@ -84,6 +84,9 @@ public class PlayerStats : MonoBehaviour
             GameObject.Find("hero1").GetComponent<Abilities>().enableUlt();
         } else if (skill == Skill.PrecisionMastery) {
             BulletPool.Instance.updateToCrit();
+        } else if (skill == Skill.SecondChance) {
+            SecondChanceEnabled = true;
+            LevelInfo.Instance.activateHalo();
         }
     }
     /// <summary>

@@ -68,6 +68,25 @@ public class UpgradeTests
     }
 
     [Fact]
+    public void SecondChanceRevivesOnceWithFullHealth()
+    {
+        var d = Open(110);
+        d.Execute("click " + Skills + "Tree Menu/Resolve");
+        foreach (string skill in new[] { "Resolve", "Health I", "Sturdy", "Kill Shield", "Second Chance" })
+            d.Execute("click " + Skills + "Resolve Tree/" + skill);
+        Assert.Equal(0, PlayerStats.Instance.PlayerEssence);
+        Assert.Equal(1, GameObject.Find("Canvas/Halo").GetComponent<Image>().color.a);
+        d.Execute("press B");
+        d.Execute("wait 2");
+
+        while (LevelInfo.Instance.getPlayerHealth() > 1) { LevelInfo.Instance.isInvinc = false; LevelInfo.Instance.takeDamage(); }
+        LevelInfo.Instance.isInvinc = false;
+        LevelInfo.Instance.takeDamage();
+        Assert.Equal(PlayerStats.Instance.PlayerHealth, LevelInfo.Instance.getPlayerHealth());
+        Assert.False(LevelInfo.Instance.getPaused());
+    }
+
+    [Fact]
     public void HoverShowsThePopupAndLeaveHidesIt()
     {
         var d = Open(0);
