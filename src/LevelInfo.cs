@@ -173,6 +173,10 @@ public class LevelInfo : MonoBehaviour
         {
             upgradeScreen();
         }
+        // While a fade or a boss intro holds the game, there is no pause menu to open or close.
+        if (paused && !GameObject.Find("Canvas").transform.Find("PauseMenu").gameObject.activeSelf) {
+            return;
+        }
         paused = !paused;
         
         if (paused) {
@@ -735,7 +739,7 @@ public class LevelInfo : MonoBehaviour
 
     public void actuallyLoadFloor()
     {
-        if(onMinibossFloor) {
+        if(onMinibossFloor || onFinalbossFloor) {
             return;
         }
         paused = false;

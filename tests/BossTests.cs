@@ -110,6 +110,7 @@ public class BossTests
     {
         var d = Driver.Start("Level1 Finalboss", 1);
         LevelInfo level = LevelInfo.Instance;
+        int rooms = level.maxRooms;
         GameObject boss = GameObject.Find("Dualie Trooper"), boss2 = GameObject.Find("Dualie Trooper 2");
         Slider bar = Bar("Boss Health"), bar2 = Bar("Boss Health 2");
         d.Execute("wait 320");
@@ -152,5 +153,7 @@ public class BossTests
         d.Execute("wait 100");
         Assert.Equal("Level1 Dungeon", SceneManager.GetActiveScene().name);
         Assert.Equal(level.bossFloor + 1, level.getFloor());
+        d.Execute("wait 150");
+        Assert.Equal((int)(rooms * 1.2f) + 1, level.maxRooms);
     }
 }

@@ -67,6 +67,17 @@ public class PauseTests
     }
 
     [Fact]
+    public void EscapeDuringTheFadeInChangesNothing()
+    {
+        var d = Run("wait 30", "press Escape");
+        Assert.Equal("", d.Execute("wait 5"));
+        Assert.True(LevelInfo.Instance.getPaused());
+        Assert.False(Shown("Canvas/PauseMenu"));
+        d.Execute("wait 200");
+        AssertPaused(false);
+    }
+
+    [Fact]
     public void PausingOnTheUpgradeScreenClosesItFirst()
     {
         var d = Run("wait 300", "press B", "wait 1");
