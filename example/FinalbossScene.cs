@@ -11,5 +11,6 @@ public static class FinalbossScene
         FinalbossManager manager = Common.BossFight<FinalbossManager>(k, -3.5f, 2.5f, 8);
         manager.boss2 = Common.Dualie(k, manager.bossRoom.transform, "Dualie Trooper 2", 4.5f, 2.5f);
         manager.bossHealth2 = Common.BossBar(GameObject.Find("Canvas"), "Boss Health 2", 190, 8);
+        manager.upgrade = k.rifle;
     }
 }

@@ -134,6 +134,8 @@ public class BossTests
         Assert.True(level.getPaused());
         d.Execute("wait 145");
         Assert.False(level.getPaused());
+        Assert.Equal("Rifle(Clone)", GameObject.Find("hero1").GetComponent<Shooting>().weapon.name);
+        Assert.Equal("24", GameObject.Find("Canvas/Weapon Icon/Ammo").GetComponent<Text>().text);
 
         // Near the exit the closing words play, and the player is held until clicks close them.
         WalkToExit(d, 100);
@@ -153,6 +155,7 @@ public class BossTests
         d.Execute("wait 100");
         Assert.Equal("Level1 Dungeon", SceneManager.GetActiveScene().name);
         Assert.Equal(level.bossFloor + 1, level.getFloor());
+        Assert.Equal("Rifle", level.currWeapon.name);
         d.Execute("wait 150");
         Assert.Equal((int)(rooms * 1.2f) + 1, level.maxRooms);
     }

@@ -79,15 +79,15 @@ public class ShootingTests
     }
 
     /// <summary>
-    /// The AUTO rifle (the miniboss's upgrade) fires while the button is held, at the fire rate times
+    /// The AUTO rifle (the final boss's reward) fires while the button is held, at the fire rate times
     /// its own; Q on a plain Weapon raises both rates by half for 4 seconds.
     /// </summary>
     [Fact]
     public void AnAutoWeaponFiresWhileHeldAndItsAbilityBoostsTheRateForFourSeconds()
     {
         var d = Driver.Start("Level1 Dungeon", 3);
-        LevelInfo.Instance.currWeapon = Common.MakeKit().rifle;
         d.Execute("wait 300");
+        GameObject.Find("hero1").GetComponent<Shooting>().swapWeapon(Common.MakeKit().rifle);
         Assert.Equal("24", Ammo());
         Assert.Equal("Rifle Icon", GameObject.Find("Canvas/Weapon Icon").GetComponent<Image>().sprite.name);
         d.Execute("hold Mouse0");
