@@ -26,6 +26,7 @@ public class Corridor : MonoBehaviour
     private GameObject endRoom;
     private MaterialPropertyBlock block;
     private GameObject unknownMinimap;
+    private bool crowded;
 
     // Start is called before the first frame update
     void Start()
@@ -345,14 +346,14 @@ public class Corridor : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns early without any room when another corridor lies within 5 units, because checkArea
-    /// has then destroyed this object, or when a corridor was already spawned.
+    /// Returns early without any room when another corridor already reaches this opening, because
+    /// checkArea has then destroyed this object, or when a corridor was already spawned.
     /// </summary>
     public void spawnCorridor()
     {
         if (checkArea() == false)
         {
-            // destroy immediately if is too close to another corridor
+            // destroy immediately if another corridor already leads here
             return;
         }
 
@@ -379,11 +380,11 @@ public class Corridor : MonoBehaviour
         int tries;
         bool success;
 
-        // With the room limit reached, tries is 0, so the loop is skipped and the opening gets a
-        // barrier instead.
-        if (levelInfo.getMaxRoomsReached() == true)
+        // With the room limit reached, or another corridor too close, tries is 0, so the loop is
+        // skipped and the opening gets a barrier instead.
+        if (levelInfo.getMaxRoomsReached() == true || crowded == true)
         {
-            // max rooms reached: dont try to place
+            // max rooms reached or no space: dont try to place
             success = false;
             tries = 0;
         }
@@ -607,8 +608,8 @@ public class Corridor : MonoBehaviour
             }
         }
 
-        // Reached when the room limit is hit or all 10 attempts fail: the opening is sealed and
-        // the corridor stays inactive.
+        // Reached when the room limit is hit, another corridor is too close or all 10 attempts
+        // fail: the opening is sealed and the corridor stays inactive.
         if (success == false)
         {
             // destroy if errored or fails
@@ -667,8 +668,9 @@ public class Corridor : MonoBehaviour
     }
 
     /// <summary>
-    /// Destroys this corridor and returns false when another Corridor-tagged collider lies within a
-    /// 5-unit radius.
+    /// Destroys this corridor and returns false when another corridor already reaches its opening
+    /// (has floor on this cell); any other Corridor-tagged collider within a 5-unit radius marks it
+    /// crowded, to be walled off.
     /// </summary>
     bool checkArea()
     {
@@ -678,8 +680,14 @@ public class Corridor : MonoBehaviour
             // would be null if just the same corridor, because the current corridor doesnt have a collider yet
             if (collider != null && collider.gameObject.tag == "Corridor") 
             {
-                Destroy(gameObject);
-                return false;
+                Tilemap other = collider.GetComponent<Tilemap>();
+                Tile reached = other.GetTile<Tile>(other.WorldToCell(transform.position));
+                if (reached != null && reached.name == floor.name)
+                {
+                    Destroy(gameObject);
+                    return false;
+                }
+                crowded = true;
             }
         }
 

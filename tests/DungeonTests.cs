@@ -63,7 +63,7 @@ public class DungeonTests
     [Fact]
     public void FloorGrowsFromTheEntryRoomWithTreasureBattleRoomsAndExits()
     {
-        var d = Driver.Start("Level1 Dungeon", 3);
+        var d = Driver.Start("Level1 Dungeon", 1);
         Image fade = GameObject.Find("Canvas/FadeScreen").GetComponent<Image>();
         SpriteRenderer hero = GameObject.Find("hero1").GetComponent<SpriteRenderer>();
         d.Execute("wait 30");
@@ -92,6 +92,8 @@ public class DungeonTests
             Assert.Equal(LevelInfo.Instance.exitMinimapTile, minimap.GetTile<Tile>(minimap.WorldToCell(exit.transform.position)));
         }
         AssertOpeningsJoinedOrWalled();
+        // Another corridor passes within 5 units of Room ENS 2's south opening without reaching it.
+        Assert.DoesNotContain(GameObject.Find("Grid/Room ENS 2(Clone)").transform.Cast<Transform>(), t => t.CompareTag("Door") && t.position == new Vector3(0.5f, 11.5f));
     }
 
     [Fact]
