@@ -364,7 +364,6 @@ public static class Common
         GameObject main = Go("Main Camera", null, x, y, "MainCamera");
         main.transform.position = new Vector3(x, y, -10);
         Camera cam = main.AddComponent<Camera>();
-        cam.orthographic = true;
         cam.orthographicSize = 4;
 
         GameObject pos = Go("CameraPos", null, x, y);
@@ -379,7 +378,6 @@ public static class Common
         GameObject mini = Go("MinimapCamera", null, x, y);
         mini.transform.position = new Vector3(x, y, 50);
         Camera mc = mini.AddComponent<Camera>();
-        mc.orthographic = true;
         mc.orthographicSize = 12;
         mini.AddComponent<Minimap>();
     }

@@ -55,7 +55,7 @@ public static class TutorialScene
         // Out of the enemies' line of fire (x < 38.5 and y < 1), frozen and unbreakable until phase 15.
         t.explosiveBarrel = Put(k.explBarrel, r[2], "Explosive Barrel", 37.5f, 3.5f);
         t.explosiveBarrel.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezeAll;
-        t.explosiveBarrel.GetComponent<ExplBarrel>().setInvincibility(true);
+        Common.Set(t.explosiveBarrel.GetComponent<ExplBarrel>(), "invincible", true);
 
         Put(k.exit, r[4], "Exit", -16.5f, 0.5f);
     }

@@ -4,7 +4,6 @@ namespace UnityEngine.Experimental.Rendering.Universal
     public class Light2D : Behaviour
     {
         public Color color = Color.white;
-        public float intensity = 1;
     }
 }
 

@@ -169,7 +169,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 up => rotation * Vector3.up;
         public Vector3 right => rotation * Vector3.right;
-        public Vector3 forward => rotation * Vector3.forward;
 
         internal Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
         internal Vector3 InverseTransformPoint(Vector3 p)
@@ -244,10 +243,7 @@ namespace UnityEngine
         public void CancelInvoke(string methodName) => EngineHost.CancelInvoke(this, methodName);
     }
 
-    public class ScriptableObject : Object
-    {
-        public static T CreateInstance<T>() where T : ScriptableObject, new() => new T();
-    }
+    public class ScriptableObject : Object { }
 
     // Assets: blank named placeholders.
     public class Sprite : Object { }

@@ -37,7 +37,6 @@ namespace UnityEngine
         public string state { get; private set; } = "";
         public string parameters => string.Join(" ", floats.Select(kv => kv.Key + "=" + Mathf.F(kv.Value)).Concat(triggers.Select(t => t + "!")));
         public void Play(string stateName) => state = stateName;
-        public void Play(string stateName, int layer) => state = stateName;
         public void SetFloat(string name, float value) => floats[name] = value;
         public void SetTrigger(string name) => triggers.Add(name);
         public void ResetTrigger(string name) => triggers.Remove(name);
@@ -56,14 +55,12 @@ namespace UnityEngine
         public void Pause() { if (isPlaying) { isPlaying = false; paused = true; } }
         public void UnPause() { if (paused) { isPlaying = true; paused = false; } }
         public void PlayOneShot(AudioClip clip) => lastOneShot = clip;
-        public void PlayOneShot(AudioClip clip, float volumeScale) => lastOneShot = clip;
     }
 
     /// Orthographic, on a fixed 1920 x 1080 screen.
     public class Camera : Behaviour
     {
         public float orthographicSize = 5;
-        public bool orthographic = true;
         public static Camera main => EngineHost.cameras.FirstOrDefault(c => !c.destroyed && c.m_Enabled && c.go.tag == "MainCamera" && c.go.Running);
         float UnitsPerPixel => 2 * orthographicSize / Screen.height;
         public Vector3 ScreenToWorldPoint(Vector3 p)

@@ -13,16 +13,6 @@ namespace UnityEngine
         public int yMin => position.y;
         public int xMax => position.x + size.x;
         public int yMax => position.y + size.y;
-        public IEnumerable<Vector3Int> allPositionsWithin
-        {
-            get
-            {
-                for (int z = position.z; z < position.z + size.z; z++)
-                    for (int y = yMin; y < yMax; y++)
-                        for (int x = xMin; x < xMax; x++) yield return new Vector3Int(x, y, z);
-            }
-        }
-        public bool Contains(Vector3Int p) => p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax && p.z >= position.z && p.z < position.z + size.z;
         public override string ToString() => "Position: " + position + ", Size: " + size;
     }
 }
@@ -34,8 +24,6 @@ namespace UnityEngine.Tilemaps
     public class Tile : TileBase
     {
         public enum ColliderType { None, Sprite, Grid }
-        public Sprite sprite;
-        public Color color = Color.white;
         public ColliderType colliderType = ColliderType.Sprite;
     }
 

@@ -27,7 +27,7 @@ namespace UnityEngine.EventSystems
 {
     public class BaseEventData { }
 
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerClick }
 
     /// Calls the entries wired for each pointer event.
     public class EventTrigger : Behaviour
@@ -59,17 +59,12 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public Font font;
     }
 
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
-        public static ColorBlock defaultColorBlock => new ColorBlock
-        {
-            normalColor = Color.white, highlightedColor = new Color(0.96f, 0.96f, 0.96f), pressedColor = new Color(0.78f, 0.78f, 0.78f),
-            selectedColor = new Color(0.96f, 0.96f, 0.96f), disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f)
-        };
+        public Color disabledColor;
+        public static ColorBlock defaultColorBlock => new ColorBlock { disabledColor = new Color(0.78f, 0.78f, 0.78f, 0.5f) };
     }
 
     public class Selectable : Behaviour
@@ -86,10 +81,9 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        [SerializeField] float min, max = 1, val;
-        public float minValue { get => min; set { min = value; this.value = val; } }
+        [SerializeField] float max = 1, val;
         public float maxValue { get => max; set { max = value; this.value = val; } }
-        /// Kept between minValue and maxValue.
-        public float value { get => val; set => val = Mathf.Clamp(value, min, max); }
+        /// Kept between 0 and maxValue.
+        public float value { get => val; set => val = Mathf.Clamp(value, 0, max); }
     }
 }

@@ -13,6 +13,7 @@ public class FloorTests
     {
         GameObject.Find("hero1").transform.position = GameObject.Find("Exit(Clone)").transform.position;
         d.Execute("wait 12");
+        Assert.Equal("Leave floor", GameObject.Find("Canvas/Interact Text(Clone)/Text").GetComponent<Text>().text);
         d.Execute("press E");
         d.Execute("wait 1");
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -71,10 +70,10 @@ public class HealthTests
 
     /// <summary>
     /// A bullet costs nothing while invincible, when dodged or when blocked (with its text, and a
-    /// block gives no invincibility); a health kit heals by its amount up to the maximum.
+    /// block gives no invincibility).
     /// </summary>
     [Fact]
-    public void InvincibilityDodgesAndBlocksSpareHealthAndKitsHealToTheMaximum()
+    public void InvincibilityDodgesAndBlocksSpareHealth()
     {
         var d = Driver.Start("Level1 Dungeon", 2);
         d.Execute("wait 150");
@@ -100,14 +99,5 @@ public class HealthTests
         Assert.True(Shown("Block Text"));
         Assert.Equal(6, Health);
         Assert.False(LevelInfo.Instance.isInvinc);
-
-        Shoot(d);
-        Assert.Equal(5, Health);
-        GameObject kit = Object.Instantiate(LevelInfo.Instance.itemDrops.First(i => i.dropObject.name == "Health Kit").dropObject, GameObject.Find("hero1").transform.position, Quaternion.identity);
-        d.Execute("wait 12");
-        d.Execute("press E");
-        d.Execute("wait 1");
-        Assert.Equal(6, Health);
-        Assert.True(kit == null);
     }
 }

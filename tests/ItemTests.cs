@@ -136,19 +136,4 @@ public class ItemTests
         Assert.Equal("Mana Kit(Clone)", drop.name);
         Assert.InRange((drop.position - at).magnitude, 0.39f, 0.41f);
     }
-
-    [Fact]
-    public void ExitTileLeavesTheFloor()
-    {
-        var d = Driver.Start("Level1 Dungeon", 1);
-        d.Execute("wait 300");
-        GameObject hero = GameObject.Find("hero1");
-        hero.transform.position = Tagged<ExitTile>("Interactable")[0].transform.position + new Vector3(0.5f, 0);
-        hero.GetComponent<Rigidbody2D>().position = hero.transform.position;
-        d.Execute("wait 12");
-        Assert.Equal("Leave floor", GameObject.Find("Canvas/Interact Text(Clone)/Text").GetComponent<Text>().text);
-        d.Execute("press E");
-        d.Execute("wait 150");
-        Assert.Equal(2, LevelInfo.Instance.getFloor());
-    }
 }

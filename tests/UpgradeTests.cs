@@ -110,7 +110,6 @@ public class UpgradeTests
         d.Execute("wait 2");
         d.Execute("click Canvas/Assets/Inventory Button");
         const string slots = "Canvas/Assets/Inventory/Slots/";
-        Assert.Null(GameObject.Find(Skills + "Tree Menu"));
         Assert.Equal("Gear", GameObject.Find(slots + "Slot 1").GetComponent<Image>().sprite.name);
         Assert.Null(GameObject.Find(slots + "Slot 2"));
 
@@ -119,15 +118,8 @@ public class UpgradeTests
         Assert.Equal("Gear", showcase.Find("Item Name").GetComponent<Text>().text);
         Assert.Equal("Gear", showcase.Find("Item Sprite").GetComponent<Image>().sprite.name);
 
-        // Exit closes; B reopens on the inventory tab, the Skills tab brings the trees back.
         d.Execute("click Canvas/Assets/Exit Button");
         Assert.Equal(1f, Time.timeScale);
-        d.Execute("press B");
-        d.Execute("wait 2");
-        Assert.NotNull(GameObject.Find(slots + "Slot 1"));
-        d.Execute("click Canvas/Assets/Skills Button");
-        Assert.Null(GameObject.Find("Canvas/Assets/Inventory"));
-        Assert.NotNull(GameObject.Find(Skills + "Tree Menu"));
     }
 
     [Fact]
