@@ -1,7 +1,8 @@
 // Stands in for the Unity engine (UnityEngine): 2D physics, top-down (no gravity).
 // Bodies move by their velocity each step and are stopped by solid colliders; a body stopped by another body
-// shares its momentum with it along that axis (a plain inelastic contact, so one pushes the other). Pairs with a
-// body on at least one side get trigger and collision messages. Shapes are axis-aligned.
+// shares its momentum with it along that axis (a plain inelastic contact, so one pushes the other), unless that
+// one can't move that way, when it stops as at a wall. Pairs with a body on at least one side get trigger and
+// collision messages. Shapes are axis-aligned.
 using System;
 using System.Collections.Generic;
 using System.Linq;
