@@ -206,8 +206,8 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             List<Collider2D> live = Live(AllLayers).ToList();
-            var body = live.ToDictionary(c => c, c => c.attachedRigidbody);
-            List<Collider2D> solid = live.Where(c => !c.isTrigger).ToList();
+            body = live.ToDictionary(c => c, c => c.attachedRigidbody);
+            solid = live.Where(c => !c.isTrigger).ToList();
             foreach (Rigidbody2D rb in EngineHost.bodies.ToList())
             {
                 if (rb.destroyed || !rb.go.Running) continue;
@@ -219,8 +219,7 @@ namespace UnityEngine
                 rb.moveTo = null;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionX) != 0) delta.x = 0;
                 if ((rb.constraints & RigidbodyConstraints2D.FreezePositionY) != 0) delta.y = 0;
-                List<Collider2D> solids = solid.Where(c => body[c] == rb && !(c is Tilemaps.TilemapCollider2D)).ToList();
-                List<Collider2D> others = solid.Where(c => body[c] != rb).ToList();
+                Split(rb, out List<Collider2D> solids, out List<Collider2D> others);
                 int n = solids.Count == 0 ? 1 : (int)Math.Ceiling(Math.Max(Math.Abs(delta.x), Math.Abs(delta.y)) / 0.2f);
                 for (int i = 0; i < n; i++)
                 {
@@ -267,6 +266,17 @@ namespace UnityEngine
         /// The pairs that stopped a move this step: in contact even when the one pushed has moved on.
         static readonly HashSet<(Collider2D, Collider2D)> stops = new HashSet<(Collider2D, Collider2D)>();
 
+        /// This step's solid colliders, and each live collider's body.
+        static List<Collider2D> solid;
+        static Dictionary<Collider2D, Rigidbody2D> body;
+
+        /// The body's own solid colliders (tilemaps aside), and the solids of everything else.
+        static void Split(Rigidbody2D rb, out List<Collider2D> own, out List<Collider2D> others)
+        {
+            own = solid.Where(c => body[c] == rb && !(c is Tilemaps.TilemapCollider2D)).ToList();
+            others = solid.Where(c => body[c] != rb).ToList();
+        }
+
         /// Moves the body by delta unless its solid shapes would enter another solid they were not already in;
         /// by is the body that stopped it, null when a wall did (or a body that can't move that way). A dry move
         /// only tells.
@@ -291,8 +301,8 @@ namespace UnityEngine
                         if (!moved.Overlaps(wb, -1e-4f) || box.Overlaps(wb, -1e-4f)) continue;
                         blocked = true;
                         if (!dry) stops.Add(c.id < s.id ? (c, s) : (s, c));
-                        Rigidbody2D other = s.attachedRigidbody;
-                        if (other == null || Held(other, statics.Concat(solids).ToList(), delta)) wall = true;
+                        Rigidbody2D other = body[s];
+                        if (other == null || Held(other, delta)) wall = true;
                         else by = other;
                         if (delta.x > 0) delta.x = Math.Max(0, wb.Min.x - max.x);
                         else if (delta.x < 0) delta.x = Math.Min(0, wb.Max.x - min.x);
@@ -307,11 +317,12 @@ namespace UnityEngine
         }
 
         /// Whether the body can't move along delta: a frozen axis, a wall, or a body that can't either.
-        static bool Held(Rigidbody2D rb, List<Collider2D> solid, Vector2 delta)
+        static bool Held(Rigidbody2D rb, Vector2 delta)
         {
             if ((rb.constraints & (delta.x != 0 ? RigidbodyConstraints2D.FreezePositionX : RigidbodyConstraints2D.FreezePositionY)) != 0) return true;
             Vector2 nudge = new Vector2(Math.Sign(delta.x), Math.Sign(delta.y)) * 1e-3f;
-            return Move(rb, solid.Where(c => c.attachedRigidbody == rb && !(c is Tilemaps.TilemapCollider2D)).ToList(), solid.Where(c => c.attachedRigidbody != rb).ToList(), nudge, out Rigidbody2D by, true) && by == null;
+            Split(rb, out List<Collider2D> own, out List<Collider2D> others);
+            return Move(rb, own, others, nudge, out Rigidbody2D by, true) && by == null;
         }
 
         /// The velocity along the axis after a contact: 0 against a wall, else the pair's common velocity.
