@@ -14,7 +14,7 @@ public class AHPTrooper : Enemy
 
     protected override void chaseAction(RaycastHit2D sight) {
         changeFaceDir(angle);
-        if (Time.time >= nextFireTime && sight.collider.gameObject.tag == "Player") {
+        if (Time.time >= nextFireTime && sight.collider != null && sight.collider.gameObject.tag == "Player") {
             shoot();
             // Fire interval is 1 / (rate × level factor); 0.4 × 1 gives one shot every 2.5
             // seconds.
@@ -23,7 +23,7 @@ public class AHPTrooper : Enemy
 
         // Keeps moving until the player is in view and within its sight range, then holds position
         // while firing.
-        if (sight.collider.gameObject.tag != "Player" || (sight.collider.gameObject.tag == "Player" && sight.distance > indSight * enemySight)) {
+        if (sight.collider == null || sight.collider.gameObject.tag != "Player" || (sight.collider.gameObject.tag == "Player" && sight.distance > indSight * enemySight)) {
             move();
         }
     }

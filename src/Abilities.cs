@@ -127,9 +127,7 @@ public class Abilities : MonoBehaviour
         if (Time.time < nextBlinkUse)
         {
             blinkCooldown.GetComponent<Text>().text = (Mathf.RoundToInt((nextBlinkUse - Time.time))).ToString();
-            // blinkCD is the unreduced 5 seconds, while nextBlinkUse is scaled by
-            // CooldownReduction; at a reduction of 0.5 the fill starts at 0.5, not 1.
-            blinkCooldownFill.GetComponent<Image>().fillAmount = (nextBlinkUse - Time.time) / blinkCD;
+            blinkCooldownFill.GetComponent<Image>().fillAmount = (nextBlinkUse - Time.time) / (PlayerStats.Instance.CooldownReduction * blinkCD);
         }
         else if(!canUseBlink)
         {
@@ -205,7 +203,7 @@ public class Abilities : MonoBehaviour
                             {
                                 // Stop the player from using the force ability if the player damaged enemies with it
                                 // but does not have enough PΥRΔM to keep holding them
-                                dragging.RemoveAt(i);
+                                dragging.RemoveAt(i--);
                                 continue;
                             }
                             dragging[i].GetComponent<Enemy>().getHit(1, true);
@@ -618,7 +616,7 @@ public class Abilities : MonoBehaviour
                 }
             }
             maxIterations--;
-            pos -= direction.normalized / 3;
+            if(!validPos) pos -= direction.normalized / 3;
         }
 
         // Corridor destinations are refused during a fight so the player can't blink out of a

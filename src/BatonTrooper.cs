@@ -64,7 +64,7 @@ public class BatonTrooper : Enemy
     protected override void chaseAction(RaycastHit2D sight) {
         changeFaceDir(angle);
         // Swings only when the player is in view and closer than 2 units.
-        if (Time.time >= nextFireTime && sight.distance < 2 && sight.collider.gameObject.tag == "Player") {
+        if (Time.time >= nextFireTime && sight.distance < 2 && sight.collider != null && sight.collider.gameObject.tag == "Player") {
             shoot();
             // Ignores indFireRate; the interval depends on the level factor alone.
             nextFireTime = Time.time + 1 / (levelInfo.getEnemyFireRate());

@@ -22,9 +22,15 @@ public class Bomb : MonoBehaviour
     int bounces = 0;
     private void Start()
     {
-        // Rolled once per instance in Start, so a pooled enemy projectile keeps the same dodge
-        // roll across reuses.
+        // Rolled here for the first shot, and again in spawnEffect each time the projectile goes
+        // back to the pool.
         roll = Random.value;
+    }
+
+    private void OnEnable()
+    {
+        // Each shot the pool hands out starts with no bounces.
+        bounces = 0;
     }
 
     protected virtual void OnTriggerEnter2D(Collider2D collision) {
@@ -132,6 +138,7 @@ public class Bomb : MonoBehaviour
             if (!(gameObject.tag == "Projectile" && PlayerStats.Instance.hasItem(ItemManager.RelicType.Boomerang) && bounces < 3)) {
                 isCritical = false;
                 beenDodged = false;
+                roll = Random.value;
                 hitObjects.Clear();
                 gameObject.SetActive(false);
             }

@@ -40,7 +40,7 @@ public abstract class Boss : Enemy
     }
 
     protected virtual void defaultAction(RaycastHit2D sight) {
-        if (Time.time >= nextFireTime && sight.collider.gameObject.tag == "Player") {
+        if (Time.time >= nextFireTime && sight.collider != null && sight.collider.gameObject.tag == "Player") {
             shoot();
             nextFireTime = Time.time + 1 / (indFireRate * levelInfo.getEnemyFireRate());
         }

@@ -47,9 +47,7 @@ public class DualieTrooper : Miniboss
         float tempSpread = Mathf.Clamp01(levelInfo.getEnemySpread()) * indSpread;
         float spreadAngle = (Random.value - 0.5f) * tempSpread * 90;
         Quaternion bulletRotation = Quaternion.Euler(aimObject2.eulerAngles + new Vector3(0, 0, spreadAngle));
-        // The second gun does not apply indBulletSpeed, so its bullets are slower than the first
-        // gun's.
-        bulletPool.spawnFromPool("EnemyBullet", aimObject2.position, levelInfo.getEnemyBulletSpeed(), bulletRotation);
+        bulletPool.spawnFromPool("EnemyBullet", aimObject2.position, levelInfo.getEnemyBulletSpeed() * indBulletSpeed, bulletRotation);
         GameObject effect = Instantiate(blasterEffectPrefab, aimObject2.position, aimObject2.rotation);
         effect.transform.Rotate(new Vector3(0, 0, 90));
         effect.transform.position = effect.transform.position + effect.transform.up * -0.1f + effect.transform.right * 0.2f;
@@ -139,18 +137,18 @@ public class DualieTrooper : Miniboss
 
     void attackAction(RaycastHit2D sight) {
         changeFaceDir(angle);
-        if (Time.time > nextActionChange && sight.collider.gameObject.tag == "Player") {
+        if (Time.time > nextActionChange && sight.collider != null && sight.collider.gameObject.tag == "Player") {
             // Spin lasts its dash plus spin time, after which spinAction returns to attack.
             nextActionChange = Time.time + spinDur + spinDashDur;
             changeAction("SPIN");
-        } else if (Time.time >= nextFireTime && sight.collider.gameObject.tag == "Player") {
+        } else if (Time.time >= nextFireTime && sight.collider != null && sight.collider.gameObject.tag == "Player") {
             shoot();
             nextFireTime = Time.time + 1 / (indFireRate * levelInfo.getEnemyFireRate());
         }
 
         // Random chance per physics step to sidestep 90° left or right while the player is
         // visible; walking pauses for the dash.
-        if (Random.value < 0.029166667f && Time.time > nextMoveTime && sight.collider.gameObject.tag == "Player") {
+        if (Random.value < 0.029166667f && Time.time > nextMoveTime && sight.collider != null && sight.collider.gameObject.tag == "Player") {
             if (Random.value < 0.5) {
                 dash(90, attackDashDur);
             } else {
@@ -218,7 +216,7 @@ public class DualieTrooper : Miniboss
                 currNode = 0;
             }
 
-            if(faceDir <= 0.5) {
+            if(faceDir <= 0.5 && state != "SPIN") {
                 enemy.GetComponent<SpriteRenderer>().flipX = true;
             }
 

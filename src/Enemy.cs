@@ -208,7 +208,7 @@ public abstract class Enemy : MonoBehaviour
 
     protected virtual void chaseAction(RaycastHit2D sight) {
         changeFaceDir(angle);
-        if (Time.time >= nextFireTime && sight.collider.gameObject.tag == "Player") {
+        if (Time.time >= nextFireTime && sight.collider != null && sight.collider.gameObject.tag == "Player") {
             shoot();
             nextFireTime = Time.time + 1 / (indFireRate * levelInfo.getEnemyFireRate());
         }

@@ -269,8 +269,9 @@ public class LevelInfo : MonoBehaviour
             bullet.GetComponent<Rigidbody2D>().velocity /= factor * playerFactor;
         }
         // Each call starts its own restore coroutine; overlapping calls each capture
-        // already-slowed values as their originals.
-        StartCoroutine(deactivateSense(factor, playerFactor, time, origSpeeds));
+        // already-slowed values as their originals. It runs on the SoundManager, whose coroutines
+        // no floor change stops, so a floor change during it still ends in the saved values.
+        SoundManager.Instance.StartCoroutine(deactivateSense(factor, playerFactor, time, origSpeeds));
     }
 
     /// <summary>
@@ -647,8 +648,6 @@ public class LevelInfo : MonoBehaviour
         LightManager.LightInstance.deactivateAlarm();
         onMinibossFloor = false;
         onFinalbossFloor = false;
-        // Stops the slow-motion restore too, so a floor change during it leaves the slowed values
-        // in place.
         StopAllCoroutines();
         string curr = SceneManager.GetActiveScene().name;
         // Scene names are expected as "<Prefix> <Kind>"; with no space, IndexOf returns -1 and
@@ -740,6 +739,7 @@ public class LevelInfo : MonoBehaviour
     public void actuallyLoadFloor()
     {
         if(onMinibossFloor || onFinalbossFloor) {
+            loadingFloor = false;
             return;
         }
         paused = false;
@@ -840,7 +840,8 @@ public class LevelInfo : MonoBehaviour
         pos += offset.normalized * (0.4f + numDrops*0.1f);
         // The drop becomes a child of a fresh holder at the offset; its prefab position is kept as
         // its local position there.
-        GameObject empty = Instantiate(new GameObject(), pos, Quaternion.identity);
+        GameObject empty = new GameObject();
+        empty.transform.position = pos;
         GameObject drop = Instantiate(obj);
         SoundManager.Instance.playSound(SoundManager.Sound.itemDrop, pos);
         drop.transform.SetParent(empty.transform, false);

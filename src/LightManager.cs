@@ -80,8 +80,7 @@ public class LightManager : MonoBehaviour
         timeUntilAlarmSwitch = alarmInactiveTime;
         lightComponent.color = AlarmColor;
         animator.Play("turnOff");
-        // Doubles the light-barrel chance; deactivateAlarm halves it, so pairs must match or the
-        // factor drifts.
+        // Doubles the light-barrel chance; deactivateAlarm halves it back.
         LevelInfo.Instance.lightBarrelSpawnFactor *= 2;
         CanAlarmBeRolled = true;
         // Each alarm raises the odds of the next, capped at 1.
@@ -89,15 +88,17 @@ public class LightManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Also called on every regular and final floor change, even with no alarm running, which
-    /// halves the barrel factor each time.
+    /// Also called on every regular and final floor change, even with no alarm running; the barrel
+    /// factor is halved only when an alarm ends.
     /// </summary>
     public void deactivateAlarm() {
+        if (AlarmStateActive) {
+            LevelInfo.Instance.lightBarrelSpawnFactor /= 2;
+        }
         AlarmStateActive = false;
         lightComponent.color = new Color(1f, 1f, 1f);
         animator.Play("idle");
         GameObject.Find("Canvas").transform.Find("Alarm Text").gameObject.SetActive(false);
-        LevelInfo.Instance.lightBarrelSpawnFactor /= 2;
         GameObject.Find("hero1").transform.Find("PlayerLight").gameObject.SetActive(false);
 
     }

@@ -130,9 +130,8 @@ public abstract class Object : MonoBehaviour
 
     public void forcePush(Vector2 velocity)
     {
-        // This cancels every pending Invoke on the prop, including makeValid if it is still
-        // waiting, before the 1-second immobilize.
-        CancelInvoke();
+        // This cancels a pending makeMobile, so the 1-second immobilize starts over.
+        CancelInvoke("makeMobile");
         immobilize(1);
         GetComponent<Rigidbody2D>().velocity = velocity;
     }

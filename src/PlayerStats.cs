@@ -400,13 +400,11 @@ public class PlayerStats : MonoBehaviour
         StartCoroutine(speedDecay());
     }
     /// <summary>
-    /// Over 0.7 seconds, speed drops from 2x toward origSpeed. It divides by 1, not 0.7, so the
-    /// lerp only reaches 70% of the way (e.g. orig 10: 20 to about 13) before snapping back to
-    /// origSpeed.
+    /// Over 0.7 seconds, speed drops from 2x to origSpeed.
     /// </summary>
     private IEnumerator speedDecay() { // Speed decays gradually over 0.7 seconds
         for (float i = 0; i < .7f; i+=Time.deltaTime) {
-            baseSpeed = (int) Mathf.Lerp(origSpeed*2,origSpeed,i/1);
+            baseSpeed = (int) Mathf.Lerp(origSpeed*2,origSpeed,i/.7f);
             yield return null;
         }
 

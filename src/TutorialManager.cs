@@ -284,7 +284,7 @@ public class TutorialManager : LevelInfo
         } else if (phase == 15)
         {
             // Drag explosive barrel into laser for chain reaction
-            if (explosiveBarrel.transform.position.x - 38 < 0.5f && explosiveBarrel.transform.position.y - (-0.5f) < 1.5f)
+            if (Mathf.Abs(explosiveBarrel.transform.position.x - 38) < 0.5f && Mathf.Abs(explosiveBarrel.transform.position.y - (-0.5f)) < 1.5f)
             {
                 ExplBarrel barrel = explosiveBarrel.GetComponent<ExplBarrel>();
                 barrel.setInvincibility(false);
@@ -808,11 +808,14 @@ public class TutorialManager : LevelInfo
     }
 
     /// <summary>
-    /// Runs on any destruction of this object, including a duplicate removed in Awake, and always
-    /// loads the next scene.
+    /// Runs on any destruction of this object; only the manager in use loads the next scene, not a
+    /// duplicate removed in Awake.
     /// </summary>
     public void OnDestroy()
     {
-        SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex + 1);
+        if (LevelInfo.Instance == this)
+        {
+            SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex + 1);
+        }
     }
 }

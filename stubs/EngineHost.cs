@@ -213,6 +213,7 @@ namespace UnityEngine
         {
             b.awoken = true;
             Call(b, "Awake", null);
+            if (b.m_Enabled) Call(b, "OnEnable", null);
         }
 
         static void FlushAwake()
@@ -243,9 +244,10 @@ namespace UnityEngine
             if (!go.Running) return;
             foreach (GameObject g in Subtree(go, false))
                 foreach (Component c in g.comps.ToArray())
-                    if (c is MonoBehaviour b && !b.awoken && !b.destroyed)
+                    if (c is MonoBehaviour b && !b.destroyed)
                     {
-                        if (building > 0) pendingAwake.Add(b); else Awake(b);
+                        if (b.awoken) { if (b.m_Enabled) Call(b, "OnEnable", null); }
+                        else if (building > 0) pendingAwake.Add(b); else Awake(b);
                     }
         }
 

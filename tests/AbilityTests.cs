@@ -52,12 +52,14 @@ public class AbilityTests
         TypedPlay.Start(1);
         PlayerController player = TypedPlay.Hero.GetComponent<PlayerController>();
         // From the east opening toward a far pointer: 4 units on, into the corridor (not fighting).
-        TypedPlay.Do("hold W|wait 5|release W|hold D|wait 55|release D|mouse 20 0.5|wait 2|press F|wait 1");
+        TypedPlay.Do("hold W|wait 5|release W|hold D|wait 55|release D|mouse 20 0.5|wait 2");
+        float from = TypedPlay.At(TypedPlay.Hero).x;
+        TypedPlay.Do("press F|wait 1");
         Assert.True(player.isVanished());
         Assert.Equal(135, TypedPlay.Force);
         Assert.True(Icon("Blink Ability/Cooldown").activeSelf);
         TypedPlay.Do("wait 60");
-        Assert.InRange(TypedPlay.At(TypedPlay.Hero).x, 9f, 9.5f);
+        Assert.Equal(from + 4, TypedPlay.At(TypedPlay.Hero).x, 0.01f);
         TypedPlay.Do("press F|wait 60");
         Assert.Equal(135, TypedPlay.Force);
 

@@ -27,7 +27,14 @@ public class FloorTests
         int rooms = GameObject.FindGameObjectsWithTag("Map").Length;
         int nextRooms = level.getMaxRooms();
         float spawn = level.getEnemySpawnFactor();
+        float lights = level.getLightBarrelSpawnFactor();
         GameObject hero = GameObject.Find("hero1");
+        // The Stopwatch's slow motion is still on as the player leaves.
+        PlayerStats.Instance.addItem(ItemManager.RelicType.Stopwatch);
+        float speed = level.getEnemySpeed();
+        d.Execute("press Q");
+        d.Execute("wait 2");
+        Assert.Equal(speed / 4, level.getEnemySpeed());
 
         UseExit(d);
         Assert.True(level.getPaused());
@@ -43,6 +50,10 @@ public class FloorTests
         Assert.Equal(nextRooms, GameObject.FindGameObjectsWithTag("Map").Length);
         Assert.True(level.getEnemySpawnFactor() > spawn);
         Assert.False(level.getPaused());
+        Assert.Equal(lights, level.getLightBarrelSpawnFactor());   // no alarm ran
+        d.Execute("wait 400");
+        Assert.Equal(speed, level.getEnemySpeed());
+        Assert.Equal(1f, SoundManager.Instance.Pitch);
     }
 
     [Theory]

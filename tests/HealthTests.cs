@@ -14,10 +14,11 @@ public class HealthTests
     /// <summary>
     /// An enemy bullet from 2 units east of hero1, flying at it.
     /// </summary>
-    static void Shoot(Driver d)
+    static GameObject Shoot(Driver d)
     {
-        BulletPool.Instance.spawnFromPool("EnemyBullet", GameObject.Find("hero1").transform.position + new Vector3(2, 0), 8, Quaternion.Euler(0, 0, 90));
+        GameObject bullet = BulletPool.Instance.spawnFromPool("EnemyBullet", GameObject.Find("hero1").transform.position + new Vector3(2, 0), 8, Quaternion.Euler(0, 0, 90));
         d.Execute("wait 15");
+        return bullet;
     }
 
     static bool Shown(string floatText) => GameObject.Find("Canvas").transform.Find(floatText + "(Clone)") != null;
@@ -99,5 +100,30 @@ public class HealthTests
         Assert.True(Shown("Block Text"));
         Assert.Equal(6, Health);
         Assert.False(LevelInfo.Instance.isInvinc);
+    }
+
+    [Fact]
+    public void WithDodgeSenseOnePooledBulletIsSometimesDodgedAndSometimesNot()
+    {
+        var d = Driver.Start("Level1 Dungeon", 2);
+        d.Execute("wait 150");
+        PlayerStats.Instance.unlockSkill(SkillTree.Skill.DodgeSense);
+        int size = BulletPool.Instance.pools.Find(p => p.tag == "EnemyBullet").size;
+        GameObject shot = null;
+        int hits = 0;
+        for (int round = 0; round < 8; round++)
+        {
+            // The pool hands the same bullet out again once every other one has been out.
+            for (int i = 1; round > 0 && i < size; i++)
+                BulletPool.Instance.spawnFromPool("EnemyBullet", new Vector2(500, 500), 0, Quaternion.identity).SetActive(false);
+            int before = Health;
+            GameObject bullet = Shoot(d);
+            Assert.Same(shot ??= bullet, bullet);
+            d.Execute("wait 100");                // dodged, it flies on to the wall
+            Assert.False(bullet.activeSelf);
+            if (Health < before) hits++;
+            LevelInfo.Instance.getHealed(1);
+        }
+        Assert.InRange(hits, 1, 7);
     }
 }

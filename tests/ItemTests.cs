@@ -125,14 +125,14 @@ public class ItemTests
         drops[0].dropRate = drops[1].dropRate = 0;
         ahp.getHit(100);
         d.Execute("wait 2");
-        Assert.Null(GameObject.Find("New Game Object(Clone)"));
+        Assert.Null(GameObject.Find("New Game Object"));
 
         // Only the mana kit rolls: it drops just beside the enemy.
         drops[1].dropRate = 1;
         Vector3 at = burst.transform.position;
         burst.getHit(100);
         d.Execute("wait 2");
-        Transform drop = GameObject.Find("New Game Object(Clone)").transform.GetChild(0);
+        Transform drop = GameObject.Find("New Game Object").transform.GetChild(0);
         Assert.Equal("Mana Kit(Clone)", drop.name);
         Assert.InRange((drop.position - at).magnitude, 0.39f, 0.41f);
     }

@@ -160,4 +160,26 @@ public class ShootingTests
         Assert.False(bullet.gameObject.activeSelf);
         Assert.InRange(bullet.transform.position.x, 7, 7.5f); // the Filter's edge, before any wall
     }
+
+    [Fact]
+    public void ABoomerangShotBouncesThriceAndAgainWhenThePoolHandsItOutOnceMore()
+    {
+        var d = Driver.Start("Level1 Dungeon", 3);
+        d.Execute("wait 300");
+        PlayerStats.Instance.addItem(ItemManager.RelicType.Boomerang);
+        // Slow enough that each wall of the entry room turns it back: west, east, west, then gone.
+        GameObject shot = BulletPool.Instance.spawnFromPool("PlayerBullet", new Vector2(0, -3), 4, Quaternion.Euler(0, 0, 90));
+        d.Execute("wait 500");
+        Assert.True(shot.activeSelf);
+        d.Execute("wait 100");
+        Assert.False(shot.activeSelf);
+
+        int size = BulletPool.Instance.pools.Find(p => p.tag == "PlayerBullet").size;
+        for (int i = 1; i < size; i++)
+            BulletPool.Instance.spawnFromPool("PlayerBullet", new Vector2(500, 500), 0, Quaternion.identity).SetActive(false);
+        Assert.Same(shot, BulletPool.Instance.spawnFromPool("PlayerBullet", new Vector2(0, -3), 4, Quaternion.Euler(0, 0, 90)));
+        d.Execute("wait 120");
+        Assert.True(shot.activeSelf);
+        Assert.True(shot.GetComponent<Rigidbody2D>().velocity.x > 0);
+    }
 }

@@ -147,7 +147,10 @@ public class TutorialTests
         Step("drag look");
         Mouse(keg.position);
         Run("hold Mouse1", "wait 2");
-        Mouse(new Vector2(37, -0.5f));
+        Mouse(new Vector2(36.5f, -3));
+        Run("wait 40");
+        Assert.True(T.explosiveBarrel.activeSelf);        // beside their line of fire, it holds
+        Mouse(new Vector2(38, -0.5f));
         Until(() => !T.explosiveBarrel.activeSelf, 40);   // dragged into their line of fire: it goes off
         Run("release Mouse1", "wait 2");
         Assert.False(T.barrels[1].activeSelf);
