@@ -480,7 +480,7 @@ public class Abilities : MonoBehaviour
         playerController.vanish(2.6f);
         
         // Create effect and destroy it after a certain amount of time
-        Destroy(Instantiate(echoEffectPrefab, (Vector2)playerController.getPlayerPos() + new Vector2(0.0f, 0.5f), Quaternion.identity), 1.2f);
+        Destroy(Instantiate(echoEffectPrefab, playerController.getPlayerPos() + new Vector2(0.0f, 0.5f), Quaternion.identity), 1.2f);
         SoundManager.Instance.playSound(SoundManager.Sound.blink, playerController.getPlayerPos());
 
         // The player moves after 1 second and the arrival effect comes 1.2 seconds later, about
@@ -541,7 +541,7 @@ public class Abilities : MonoBehaviour
         // Create effect and destroy it after a certain amount of time
         SoundManager.Instance.playSound(SoundManager.Sound.blink, pos);
         dropAggro();
-        Destroy(Instantiate(blinkEffectPrefab, (Vector2)pos + new Vector2(0.0f, 0.25f), Quaternion.identity), 0.6f);
+        Destroy(Instantiate(blinkEffectPrefab, pos + new Vector2(0.0f, 0.25f), Quaternion.identity), 0.6f);
 
         // Reposition player after a small delay
         StartCoroutine(reBlink(duration));
@@ -560,14 +560,14 @@ public class Abilities : MonoBehaviour
         Vector2 direction = mousePosition - playerPos;
 
         // If distance of direction is larger than maxBlinkDist, use D = maxBlinkDist
-        Vector2 unboundDirection = mousePosition;
+        Vector2 blinkTarget = mousePosition;
         // With maxBlinkDist 4, a target 10 units away is cut to 4 units along the same line.
         if(direction.magnitude > maxBlinkDist)
         {
-            unboundDirection = (direction.normalized * maxBlinkDist + playerPos);
+            blinkTarget = (direction.normalized * maxBlinkDist + playerPos);
         }
 
-        Vector2 pos = unboundDirection;
+        Vector2 pos = blinkTarget;
 
         // Confirm that the direction is a valid position (not out of bounds and is an area that is already explored (on floor))
         bool validPos = false;
@@ -629,7 +629,7 @@ public class Abilities : MonoBehaviour
         }
 
         // Create effect and destroy it after a certain amount of time
-        Destroy(Instantiate(reverseBlinkEffectPrefab, (Vector2)pos + new Vector2(0.0f, 0.25f), Quaternion.identity), 0.3f);
+        Destroy(Instantiate(reverseBlinkEffectPrefab, pos + new Vector2(0.0f, 0.25f), Quaternion.identity), 0.3f);
 
         SoundManager.Instance.playSound(SoundManager.Sound.blink, pos);
 

@@ -155,9 +155,8 @@ public class Bomb : MonoBehaviour
         Vector2 n = (Vector2)transform.position - collision.ClosestPoint((Vector2)transform.position);
         Vector2 v = Vector2.Reflect(rb.velocity, n.normalized);
         rb.velocity = v;
-        Vector3 vec3 = (Vector3)v;
         // Turns the sprite so its up axis faces the new direction.
-        transform.rotation = Quaternion.LookRotation(Vector3.forward, vec3);
+        transform.rotation = Quaternion.LookRotation(Vector3.forward, v);
     }
 
     public void crit(Collider2D collision) {

@@ -63,10 +63,10 @@ public class ExplBarrel : Object
         gameObject.SetActive(false);
         SoundManager.Instance.playSound(SoundManager.Sound.explosion, transform.position);
         Invoke("scanHits", 0.2f); 
-        GameObject explll = Instantiate(explosionPrefab, transform.position, transform.rotation);
+        GameObject explosion = Instantiate(explosionPrefab, transform.position, transform.rotation);
         // The effect is raised half a unit above the barrel's pivot.
-        explll.transform.position = explll.transform.position + new Vector3(0, 0.5f, 0);
-        Destroy(explll, 0.6f);
+        explosion.transform.position = explosion.transform.position + new Vector3(0, 0.5f, 0);
+        Destroy(explosion, 0.6f);
     }
     protected void scanHits()
     {

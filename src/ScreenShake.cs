@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Sits on the virtual camera's Follow target, a child of CameraPos, and shakes the view by moving
-/// itself around its parent; CameraTarget keeps moving the parent as before.
+/// itself around its parent; CameraTarget moves the parent.
 /// </summary>
 public class ScreenShake : MonoBehaviour
 {

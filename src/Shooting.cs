@@ -159,16 +159,16 @@ public class Shooting : MonoBehaviour
 
     public void swapWeapon(GameObject newWeapon){
         // Save reference to old firePoint
-        GameObject oldFF = weapon.gameObject;
+        GameObject oldFP = weapon.gameObject;
 
         // Instantaite new weapon as a child of the old firepoint to not break hand position
-        GameObject newFP = Instantiate(newWeapon, oldFF.transform.position, oldFF.transform.rotation, oldFF.transform.parent);
+        GameObject newFP = Instantiate(newWeapon, oldFP.transform.position, oldFP.transform.rotation, oldFP.transform.parent);
 
         // Save new weapon
         weapon = newFP.GetComponent<Weapon>();
 
         // Destroy old firePoint
-        Destroy(oldFF);
+        Destroy(oldFP);
 
         // Adjust player data
         maxAmmo = weapon.maxAmmo;
