@@ -17,7 +17,7 @@ namespace UnityEngine
 
         internal class Invocation { public MonoBehaviour owner; public MethodInfo method; public double due; }
 
-        internal static int ids;
+        internal static int lastId;
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Collider2D> colliders = new List<Collider2D>();
@@ -397,8 +397,8 @@ namespace UnityEngine
             if (cam == null || v == null) return;
             if (v.Follow != null)
             {
-                Vector3 f = v.Follow.position, p = cam.go.tr.position;
-                cam.go.tr.position = new Vector3(f.x, f.y, p.z);
+                Vector3 f = v.Follow.position;
+                cam.go.tr.position = new Vector3(f.x, f.y, cam.go.tr.position.z);
                 v.go.tr.position = new Vector3(f.x, f.y, v.go.tr.position.z);
             }
             cam.orthographicSize = v.m_Lens.OrthographicSize;

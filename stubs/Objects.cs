@@ -182,8 +182,7 @@ namespace UnityEngine
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             Quaternion q = Quaternion.AngleAxis(angle, axis);
-            Vector3 pos = position;
-            position = point + q * (pos - point);
+            position = point + q * (position - point);
             rotation = q * rotation;
         }
 

@@ -89,7 +89,7 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 offset;
-        internal readonly int id = ++EngineHost.ids;
+        internal readonly int id = ++EngineHost.lastId;
 
         public Rigidbody2D attachedRigidbody
         {
@@ -280,7 +280,7 @@ namespace UnityEngine
         /// Moves the body by delta unless its solid shapes would enter another solid they were not already in;
         /// by is the body that stopped it, null when a wall did (or a body that can't move that way). A dry move
         /// only tells.
-        static bool Move(Rigidbody2D rb, List<Collider2D> solids, List<Collider2D> statics, Vector2 delta, out Rigidbody2D by, bool dry = false)
+        static bool Move(Rigidbody2D rb, List<Collider2D> solids, List<Collider2D> others, Vector2 delta, out Rigidbody2D by, bool dry = false)
         {
             by = null;
             if (delta == Vector2.zero) return false;
@@ -290,7 +290,7 @@ namespace UnityEngine
             {
                 c.Bounds(out Vector2 min, out Vector2 max);
                 Shape box = Shape.Box(min, max);
-                foreach (Collider2D s in statics)
+                foreach (Collider2D s in others)
                 {
                     shapes.Clear();
                     s.Shapes(min + Vector2.Min(delta, Vector2.zero), max + Vector2.Max(delta, Vector2.zero), shapes);

@@ -35,7 +35,7 @@ namespace UnityEngine
         readonly SortedDictionary<string, float> floats = new SortedDictionary<string, float>();
         readonly SortedSet<string> triggers = new SortedSet<string>();
         public string state { get; private set; } = "";
-        public string parameters => string.Join(" ", floats.Select(kv => kv.Key + "=" + Mathf.F(kv.Value)).Concat(triggers.Select(t => t + "!")));
+        public string parameters => string.Join(" ", floats.Select(kv => kv.Key + "=" + Mathf.Format(kv.Value)).Concat(triggers.Select(t => t + "!")));
         public void Play(string stateName) => state = stateName;
         public void SetFloat(string name, float value) => floats[name] = value;
         public void SetTrigger(string name) => triggers.Add(name);
