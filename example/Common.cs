@@ -377,8 +377,7 @@ public static class Common
 
         GameObject mini = Go("MinimapCamera", null, x, y);
         mini.transform.position = new Vector3(x, y, 50);
-        Camera mc = mini.AddComponent<Camera>();
-        mc.orthographicSize = 12;
+        mini.AddComponent<Camera>().orthographicSize = 12;
         mini.AddComponent<Minimap>();
     }
 
@@ -566,7 +565,7 @@ public static class Common
             int shown = t;
             Btn(menu.transform, trees[t], -120 + 120 * t, 0, () => { for (int i = 0; i < 3; i++) treeObjects[i].SetActive(i == shown); });
         }
-        SkillTreeManager manager = Add<SkillTreeManager>(managerGo, "resolveTreeObject", treeObjects[0], "powerTreeObject", treeObjects[1],
+        Add<SkillTreeManager>(managerGo, "resolveTreeObject", treeObjects[0], "powerTreeObject", treeObjects[1],
             "agilityTreeObject", treeObjects[2], "treeMenuObject", menu, "resolveTree", treeComponents[0],
             "powerTree", treeComponents[1], "agilityTree", treeComponents[2], "upgradeColor", "#FFD700", "greyColor", "#808080",
             "unlockedColor", new Color(1f, 0.85f, 0.2f), "lockedColor", inactive);
@@ -653,9 +652,8 @@ public static class Common
             Spr(door).color = new Color(1, 1, 1, 0);
             Box(door, 1, 1, false).enabled = false;
             door.AddComponent<Door>();
-            int dir = d == 0 ? 0 : d == 1 ? 1 : d == 2 ? 2 : 3;
-            int dx = dir == 0 ? -1 : dir == 2 ? 1 : 0, dy = dir == 1 ? 1 : dir == 3 ? -1 : 0;
-            Corridor(r.transform, doors[d, 0] + dx, doors[d, 1] + dy, dir);
+            int dx = d == 0 ? -1 : d == 2 ? 1 : 0, dy = d == 1 ? 1 : d == 3 ? -1 : 0;
+            Corridor(r.transform, doors[d, 0] + dx, doors[d, 1] + dy, d);
         }
         for (int i = -1; i <= 1; i += 2)
             Go("Light", r.transform, i * w / 4f, 0, "Light").AddComponent<Light2D>();

@@ -41,7 +41,7 @@ static class TypedPlay
     }
 }
 
-/// <summary>Job 6: blink, recall, drag and throw, ult, the relics' Q, god mode and the force bar.</summary>
+/// <summary>Blink, recall, drag and throw, ult, the relics' Q, god mode and the force bar.</summary>
 public class AbilityTests
 {
     static GameObject Icon(string path) => GameObject.Find("Canvas").transform.Find("Ability Icons/" + path).gameObject;

@@ -5,7 +5,7 @@ using UnityEngine.Experimental.Rendering.Universal;
 using Xunit;
 
 /// <summary>
-/// Job 11 (the alarm) of "Level1 Dungeon", and the rules it rests on.
+/// The alarm of "Level1 Dungeon", and the rules it rests on.
 /// </summary>
 public class AlarmTests
 {

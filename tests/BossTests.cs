@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 13 and 14: the miniboss fight and the final boss fight, from the intro to the exit.
+/// The miniboss fight and the final boss fight, from the intro to the exit.
 /// </summary>
 public class BossTests
 {

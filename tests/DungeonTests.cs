@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Jobs 1 (floor generation) and 2 (exploring) of "Level1 Dungeon", and the rules they rest on.
+/// Floor generation and exploring in "Level1 Dungeon", and the rules they rest on.
 /// Seed 3 grows a treasure room west of the entry room and a battle room east of it.
 /// </summary>
 public class DungeonTests

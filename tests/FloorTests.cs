@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 12: an exit tile leads on to the next floor, or to the boss scene of a boss floor.
+/// An exit tile leads on to the next floor, or to the boss scene of a boss floor.
 /// </summary>
 public class FloorTests
 {

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 5 (health and death) of "Level1 Dungeon", and the rules it rests on.
+/// Health and death in "Level1 Dungeon", and the rules they rest on.
 /// </summary>
 public class HealthTests
 {

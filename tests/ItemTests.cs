@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 8: relics in treasure rooms, interactables taken with E or on touch, enemy drops.</summary>
+/// <summary>Relics in treasure rooms, interactables taken with E or on touch, enemy drops.</summary>
 public class ItemTests
 {
     static T[] Tagged<T>(string tag) => GameObject.FindGameObjectsWithTag(tag).Select(g => g.GetComponent<T>()).Where(c => c != null).ToArray();

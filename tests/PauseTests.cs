@@ -2,7 +2,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Job 10 (pause) in "Level1 Dungeon", and the rules it rests on.
+/// Pausing in "Level1 Dungeon", and the rules it rests on.
 /// </summary>
 public class PauseTests
 {

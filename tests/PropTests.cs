@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 7: barrels, explosive barrels and roombas.</summary>
+/// <summary>Barrels, explosive barrels and roombas.</summary>
 public class PropTests
 {
     static int Count(string name) => EngineHost.RootObjects().Count(g => g.name == name);

@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Job 3 (shooting) in the entry room of "Level1 Dungeon", and the rules it rests on.
+/// Shooting in the entry room of "Level1 Dungeon", and the rules it rests on.
 /// </summary>
 public class ShootingTests
 {

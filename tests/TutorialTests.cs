@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 15: the tutorial's phases in order, from the start, and the gates they rest on.</summary>
+/// <summary>The tutorial's phases in order, from the start, and the gates they rest on.</summary>
 public class TutorialTests
 {
     Driver d;

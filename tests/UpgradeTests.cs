@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Job 9: the upgrade screen (B): skill trees, popup, inventory tab, closing.</summary>
+/// <summary>The upgrade screen (B): skill trees, popup, inventory tab, closing.</summary>
 public class UpgradeTests
 {
     const string Skills = "Canvas/Assets/SkillTreeManager/";
